@@ -124,7 +124,7 @@ public class CubeController: Singleton<CubeController> {
             if (step % (5 - skillCount) == 0) {
                 GameObject straightBullet = Utils.MakeResObj<GameObject>("Floors/bullet_fist");
                 BulletStraight bulletStraight = straightBullet.AddComponent<BulletStraight>();
-                bulletStraight.Init(position: self.transform.position.withY(0.5f), direction: Vector3.forward, speed: 8, power: 6, parentLayerName: "PlayerBullet");
+                bulletStraight.Init(position: self.transform.position.withY(0.5f), direction: Vector3.forward, speed: 8, duration: 6, layerName: "PlayerBullet");
             }
         }
     }
@@ -192,7 +192,7 @@ public class CubeController: Singleton<CubeController> {
         if (!SetNextCubeAsPlayer()) {
             Singleton<FuncRunner>.Inst.Run(1.0f,
                 delegate {
-                    Singleton<GameManager>.Inst.EndGameSession(cubeResId, nextSpawn, revive: false);
+                    Singleton<GameManager>.Inst.EndGameSession(cubeResId, nextSpawn, forceDirectExit: false);
                 });
         }
     }
@@ -241,9 +241,9 @@ public class CubeController: Singleton<CubeController> {
 
         timeWarpActive = true;
 
-        Singleton<EffectRunner>.Inst.RunShockwaveEffect(self.transform.position);
         const float transitionTime = 0.25f;
         const float duration = 2.5f;
+        Singleton<EffectRunner>.Inst.RunShockwaveEffect(self.transform.position, duration);
 
         // Time scale and camera size are saved at the start so the way back heads toward whatever
         // they were before.

@@ -239,7 +239,7 @@ public class Frog : MonoBehaviour
 
                 // check bound
                 IntVec2 destOnMap = (self.transform.position + moveOffset).RoundToInt();
-                Tile tile = self.map[destOnMap];
+                MapExt.Cell tile = self.map[destOnMap];
                 // Tree and trunk tiles are rejected. After five rejections the frog alerts in
                 // place instead of hopping.
                 if (tile.tileType == TileType.TREE || tile.tileType == TileType.TRUNK)

@@ -5,6 +5,16 @@ using System.Collections;
 namespace MapExt
 {
     /// <summary>
+    /// A stage's one-off event, fired by Map.Update when the leader enters the stage.
+    /// </summary>
+    public enum StageEvent
+    {
+        None,
+        BunnyGiant,
+        FrogRain
+    }
+
+    /// <summary>
     /// Values run from 1 for full cover down to 0.001; NONE stays at the float default of 0.
     /// </summary>
     class TileFreq
