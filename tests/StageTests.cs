@@ -1,0 +1,27 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StageTests
+{
+    [Fact]
+    public void MapInitHoldsTheStartTilesAndThePaddingBehindThem()
+    {
+        Play.Launch(seed: 7);
+        Play.Wait(2.5f);
+        Map map = Play.Map;
+
+        for (int i = 0; i < 4; i++) Assert.Equal(TileType.FLOOR, map[new IntVec2(0, 30 + i)].tileType);
+        Assert.Equal(TileType.FLOWER, map[new IntVec2(1, 34)].tileType);
+        Assert.Equal(TileType.TRUNK, map[new IntVec2(2, 34)].tileType);
+        Assert.Equal(TileType.TRUNK, map[new IntVec2(11, 34)].tileType);
+        // Padding (26 rows of grass and trees), then the starting area (10 rows of grass).
+        var padding = Enumerable.Range(0, 26).SelectMany(y => Enumerable.Range(0, 12).Select(x => map[new IntVec2(x, y)].tileType));
+        Assert.All(padding, t => Assert.Contains(t, new[] { TileType.FLOOR, TileType.TREE }));
+        Assert.Contains(TileType.TREE, padding);
+        var start = Enumerable.Range(26, 10).SelectMany(y => Enumerable.Range(0, 12).Select(x => map[new IntVec2(x, y)].tileType));
+        Assert.All(start, t => Assert.Contains(t, new[] { TileType.FLOOR, TileType.FLOWER, TileType.TRUNK }));
+        // Rows behind the start read as holes.
+        Assert.Equal(TileType.HOLE, map[new IntVec2(0, -1)].tileType);
+    }
+}
