@@ -157,18 +157,18 @@ public static class GameScene
         Button("PlayButton", t, end, "OnClickPlay");
         Button("LeaderboardButton", t, end, "OnClickLeaderboard");
         UI("buttonGroup", t);
-        Transform banner = UI("bannerLayout", t).transform;
+        UI("bannerLayout", t);
 
-        Transform cubeBar = Bar("cubeForCoinsBar", banner, end, "OnClickGiftForCoins");
+        Transform cubeBar = Bar("cubeForCoinsBar", t, end, "OnClickGiftForCoins");
         Label("cubeForCoinsBarText", cubeBar);
         UI("enoughCoins", cubeBar);
         Transform notEnough = UI("notEnoughCoins", cubeBar).transform;
         Label("progress", notEnough);
         UI("Fill", notEnough, typeof(Image)).GetComponent<Image>().fillAmount = 0f;
-        Bar("videoForCoinsBar", banner, end, "OnClickVideoForCoins");
-        Bar("freeCoinsBar", banner, end, "OnClickFreeCoins");
-        Bar("rateUsBar", banner, end, "OnClickRateUs");
-        Bar("purchaseBar", banner, end, "OnPurchaseCoins", 1);
+        Bar("videoForCoinsBar", t, end, "OnClickVideoForCoins");
+        Bar("freeCoinsBar", t, end, "OnClickFreeCoins");
+        Bar("rateUsBar", t, end, "OnClickRateUs");
+        Bar("purchaseBar", t, end, "OnPurchaseCoins", 1);
         Wire(end);
     }
 

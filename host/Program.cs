@@ -103,22 +103,21 @@ public static class Program
     public static void Click(string path)
     {
         GameObject go = FindObject(path);
-        if (go == null || !go.activeInHierarchy) throw new ArgumentException("no active object at " + path);
+        if (go == null) throw new ArgumentException("no active object at " + path);
         var handler = go.GetComponent<IPointerClickHandler>();
         if (handler == null) throw new ArgumentException(path + " takes no clicks");
         handler.OnPointerClick(new PointerEventData());
     }
 
     /// <summary>
-    /// An object by name or by a path of names ("EndGameUI/PlayButton"); a clone's name may be
-    /// given without "(Clone)". Active objects come first.
+    /// An active object by name or by a path of names ("EndGameUI/PlayButton"); a clone's name
+    /// may be given without "(Clone)".
     /// </summary>
     public static GameObject FindObject(string path)
     {
         string[] parts = path.Trim('/').Split('/');
         Func<string, string, bool> same = (name, part) => name == part || name == part + "(Clone)";
-        return Resources.FindObjectsOfTypeAll<Transform>()
-            .OrderByDescending(t => t.gameObject.activeInHierarchy)
+        return Object.FindObjectsOfType<Transform>()
             .Where(t =>
             {
                 Transform at = t;

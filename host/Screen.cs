@@ -28,7 +28,7 @@ public static class Screen
         var views = stack.GetComponentsInChildren<StackableView>(true).Select(v => v.name.Replace("(Clone)", "") + (v.gameObject.activeSelf ? "" : " (hidden)"));
         s.AppendLine("UI stack: " + string.Join(" > ", views));
         foreach (Text text in Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text.Length > 0))
-            s.AppendLine("  " + text.name + ": " + text.text);
+            s.AppendLine("  " + text.transform.parent.name.Replace("(Clone)", "") + "/" + text.name + ": " + text.text);
 
         GameSession session = Singleton<GameManager>.Inst.session;
         var friends = (List<Cube>)typeof(CubeController).GetField("friends", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<CubeController>.Inst);

@@ -14,7 +14,7 @@ public static class Play
 {
     public static string NewPrefsFile()
     {
-        return Path.Combine(Path.GetTempPath(), "cube-tests-" + Guid.NewGuid().ToString("N") + ".json");
+        return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cube-tests-" + Guid.NewGuid().ToString("N") + ".json");
     }
 
     /// <summary>A fresh launch of the game: the scene built, one frame run.</summary>
@@ -52,4 +52,33 @@ public static class Play
 
     /// <summary>Sets a map cell's type through the map's own indexer.</summary>
     public static void SetTile(int x, int y, TileType type) { Map[new IntVec2(x, y)].tileType = type; }
+
+    /// <summary>Floor from row fromY to toY in column x, then the given tiles. Tiles more than 16
+    /// rows ahead of the leader are built (with their objects) when the leader comes near.</summary>
+    public static void Path(int x, int fromY, int toY, params (int y, TileType type)[] tiles)
+    {
+        for (int y = fromY; y <= toY; y++) SetTile(x, y, TileType.FLOOR);
+        foreach (var tile in tiles) SetTile(x, tile.y, tile.type);
+    }
+
+    /// <summary>Runs north until the leader reaches row y (or time is up), then stops the run.</summary>
+    public static void RunTo(int y, float maxSeconds = 10f)
+    {
+        Call("CubeController", "OnForwardDown");
+        for (float t = 0; t < maxSeconds && Leader != null && Leader.transform.position.z < y - 0.01f; t += 1f / 60f) EngineLoop.Step();
+        Call("CubeController", "OnForwardDown");
+        Wait(0.3f);
+    }
+
+    /// <summary>A cube waiting on the map, placed as the map places one.</summary>
+    public static Cube SpawnCube(string resId, int x, int y)
+    {
+        GameObject o = Utils.MakeResObj<GameObject>("Cubes/" + resId);
+        o.transform.SetParent(Map.transform);
+        o.transform.position = new IntVec2(x, y).ToVector3(0.5f);
+        o.GetComponent<Cube>().Init(Map, CubeSpec.table[resId]);
+        return o.GetComponent<Cube>();
+    }
+
+    public static GameSession Session { get { return Singleton<GameManager>.Inst.session; } }
 }

@@ -24,4 +24,22 @@ public class StageTests
         // Rows behind the start read as holes.
         Assert.Equal(TileType.HOLE, map[new IntVec2(0, -1)].tileType);
     }
+
+    [Fact]
+    public void TheGridGrowsWhenTheLeaderEntersTheLastStage()
+    {
+        Play.StartRound(seed: 7);
+        Assert.Null(Play.Map[new IntVec2(0, 130)]);
+
+        // Carried along row by row: the grid is extended once the leader is in the last stage.
+        int y = 36;
+        for (; y < 120 && Play.Map[new IntVec2(0, 130)] == null; y++)
+        {
+            Play.Leader.transform.position = new Vector3(0, 0.5f, y);
+            EngineLoop.Step();
+        }
+
+        Assert.InRange(y, 70, 119);
+        Assert.NotNull(Play.Map[new IntVec2(0, 130)]);
+    }
 }

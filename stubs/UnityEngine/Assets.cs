@@ -3,7 +3,6 @@
 // placeholder, one per path. Materials keep their properties; Graphics.Blit draws nothing.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -25,12 +24,6 @@ namespace UnityEngine
         }
 
         internal static void Clear() { assets.Clear(); }
-
-        /// <summary>Every object of the type in the scene, active or not (assets left out).</summary>
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object
-        {
-            return EngineLoop.SceneObjects().SelectMany(go => go.components).OfType<T>().Where(c => c).ToArray();
-        }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 

@@ -59,6 +59,8 @@ namespace UnityEngine
 
         public static void Step(float frameTime = 1f / 60f)
         {
+            // Destroys asked for between frames (by the host's input) belong to the frame before.
+            ProcessDestroys();
             Time.frameCount++;
             Time.unscaledDeltaTime = frameTime;
             Time.unscaledTime += frameTime;
