@@ -21,6 +21,9 @@ public static class Play
     public static void Launch(int seed = 1, string prefsFile = null)
     {
         EngineLoop.ClearScene();
+        // A new launch is a new process: the game's statics (and the social platform) start anew.
+        foreach (Type type in typeof(Map).Assembly.GetTypes().Append(typeof(UnityEngine.SocialPlatforms.Social)))
+            if (!type.ContainsGenericParameters) type.TypeInitializer?.Invoke(null, null);
         Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsFile ?? NewPrefsFile());
         UnityEngine.Random.InitState(seed);
         GameScene.Build();
@@ -32,6 +35,21 @@ public static class Play
     {
         Launch(seed, prefsFile);
         Wait(2.5f);
+        Call("PreviewUI", "OnClickStart");
+        Wait(0.1f);
+    }
+
+    /// <summary>A round with another cube: owned (as if won), chosen in the select screen, started.</summary>
+    public static void StartRoundWith(string resId, int seed = 1)
+    {
+        Launch(seed);
+        Wait(2.5f);
+        Singleton<PlayerData>.Inst.MarkCubeOwned(resId);
+        Call("PreviewUI", "OnClickSelectCube");
+        Wait(0.6f);
+        Call("SelectCubeUI", "SetSelectionCube", resId);
+        Call("SelectCubeUI", "PlayWithSelectedCube");
+        Wait(0.5f);
         Call("PreviewUI", "OnClickStart");
         Wait(0.1f);
     }

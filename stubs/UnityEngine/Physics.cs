@@ -165,7 +165,7 @@ namespace UnityEngine
                         now.Add(Pair(live[i].c, live[j].c));
                 }
             }
-            foreach (var pair in now.Where(p => !touching.Contains(p)).ToArray())
+            foreach (var pair in now.Where(p => !touching.Contains(p)).OrderBy(p => p.Item1.GetInstanceID()).ThenBy(p => p.Item2.GetInstanceID()).ToArray())
             {
                 SendTrigger(pair.Item1, pair.Item2);
                 SendTrigger(pair.Item2, pair.Item1);
