@@ -300,8 +300,6 @@ public class EndGameUI : StackableView
                     {
                         StartCoroutine(AnimateGetCoin(0.5f));
                     }
-
-                    Singleton<GameEventManager>.Inst.Dispatch(GE.ChangeCoin, new Hashtable() { { "deltaCount", coinCount } });
                 }
             });
     }

@@ -98,5 +98,25 @@ public static class Play
         return o.GetComponent<Cube>();
     }
 
+    /// <summary>A PlayerPrefs file holding these values, as earlier launches would have left it.</summary>
+    public static string Prefs(params (string key, object value)[] values)
+    {
+        string path = NewPrefsFile();
+        File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(values.ToDictionary(v => v.key, v => v.value)));
+        return path;
+    }
+
+    /// <summary>A round that scores score rows, the last onto a nail board; the continue is declined.</summary>
+    public static EndGameUI EndRound(int score = 3, int seed = 1, string prefsFile = null)
+    {
+        StartRound(seed, prefsFile);
+        Path(0, 31, 29 + score, (30 + score, TileType.NAIL_BOARD));
+        RunTo(30 + score);
+        Wait(1.1f);
+        Call("ContinueUI", "OnClickDecline");
+        Wait(2f);
+        return Find<EndGameUI>();
+    }
+
     public static GameSession Session { get { return Singleton<GameManager>.Inst.session; } }
 }
