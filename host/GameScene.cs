@@ -222,7 +222,7 @@ public static class GameScene
         SelectCubeUI select = view.GetComponent<SelectCubeUI>();
         GameObject scroll = UI("scroll", view.transform, typeof(ScrollRect));
         scroll.GetComponent<ScrollRect>().onValueChanged.AddPersistentListener(select, "OnScrollValueChange");
-        UI("content", scroll.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 600);
+        scroll.GetComponent<ScrollRect>().content = UI("content", scroll.transform).GetComponent<RectTransform>();
         Label("cubeTitle", view.transform);
         Label("cubeDesc", view.transform);
         Button("buyButton", view.transform, select, "BuySelectedCube");

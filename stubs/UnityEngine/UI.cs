@@ -148,18 +148,24 @@ namespace UnityEngine.UI
         public void OnPointerClick(PointerEventData eventData) { if (Clickable) isOn = !isOn; }
     }
 
-    public class ScrollRect : Behaviour
+    /// <summary>Tells onValueChanged at the end of a frame in which the view moved or its content was resized.</summary>
+    public class ScrollRect : MonoBehaviour
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-        float horizontal;
+        public RectTransform content;
+        public float horizontalNormalizedPosition;
+        Vector2 shownSize;
+        float shownPosition;
 
-        /// <summary>Moving the view tells onValueChanged with the new normalized position.</summary>
-        public float horizontalNormalizedPosition
+        void LateUpdate()
         {
-            get { return horizontal; }
-            set { if (horizontal != value) onValueChanged.Invoke(new Vector2(horizontal = value, 0)); }
+            Vector2 size = content == null ? Vector2.zero : content.sizeDelta;
+            if (size == shownSize && horizontalNormalizedPosition == shownPosition) return;
+            shownSize = size;
+            shownPosition = horizontalNormalizedPosition;
+            onValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, 0));
         }
     }
 }
