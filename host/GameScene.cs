@@ -18,7 +18,8 @@ public static class GameScene
         RegisterPrefabs();
         GameObject[] roots = {
             BuildRoot(), BuildCamera(), BuildUIStack(), BuildUIManager(), BuildRecordingUI(), BuildResKeeper(),
-            BuildAudioManager(), BuildAnalytics(), Node("RecordingManager", null, typeof(RecordingManager)), BuildEntry(),
+            BuildAudioManager(), BuildAnalytics(), Node("RecordingManager", null, typeof(RecordingManager)),
+            Node("Localization", null, typeof(RegisterGlobalParameters)), BuildEntry(),
         };
         foreach (GameObject root in roots) root.SetActive(true);
     }

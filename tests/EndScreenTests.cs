@@ -38,8 +38,7 @@ public class EndScreenTests
         Assert.Equal("Tap for free coins", end.freeCoinsBar.GetComponentInChildren<Text>().text);
 
         // A loaded video: offered while fewer than two bars show, for half the round's coins, at least 20.
-        HZIncentivizedAd.Fetch();
-        end = Play.EndRound(prefsFile: Play.Prefs(("rated", 1)));
+        end = Play.EndRound(prefsFile: Play.Prefs(("rated", 1)), setup: HZIncentivizedAd.Fetch);
         Assert.True(Shown(end.videoForCoinsBar));
         Assert.Equal("Watch a video for 20 extra coins", end.videoForCoinsBar.GetComponentInChildren<Text>().text);
     }
@@ -82,12 +81,12 @@ public class EndScreenTests
         Assert.NotNull(Play.Find<Cube>());
 
         // Loaded, the eighth game, adScore 4: shown, and adScore starts again.
-        Play.EndRound(prefsFile: Play.Prefs(("gameCount", 7), ("adScore", 3)));
+        Play.EndRound(prefsFile: Play.Prefs(("gameCount", 7), ("adScore", 3)), setup: HZInterstitialAd.Fetch);
         Play.Click("EndGameUI/PlayButton");
         Assert.Equal(0, Singleton<PlayerData>.Inst.adScore);
 
         // Loaded but the seventh game: not shown.
-        Play.EndRound(prefsFile: Play.Prefs(("gameCount", 6), ("adScore", 9)));
+        Play.EndRound(prefsFile: Play.Prefs(("gameCount", 6), ("adScore", 9)), setup: HZInterstitialAd.Fetch);
         Play.Click("EndGameUI/PlayButton");
         Assert.Equal(10, Singleton<PlayerData>.Inst.adScore);
     }
@@ -122,8 +121,7 @@ public class EndScreenTests
     [Fact]
     public void TheVideoPaysItsExtraCoinsThroughCoinUI()
     {
-        HZIncentivizedAd.Fetch();
-        Play.EndRound(prefsFile: Play.Prefs(("rated", 1), ("coinCount", 5)));
+        Play.EndRound(prefsFile: Play.Prefs(("rated", 1), ("coinCount", 5)), setup: HZIncentivizedAd.Fetch);
         Play.Click("EndGameUI/videoForCoinsBar/Button");
         Assert.Equal("CoinUI", Play.Top);
         Assert.Equal(25, Singleton<PlayerData>.Inst.coinCount.val);
@@ -137,20 +135,13 @@ public class EndScreenTests
     [Fact]
     public void BuyingCoinsChangesNothingUnlessTheStoreSaysPaid()
     {
-        try
-        {
-            EndGameUI end = Play.EndRound(prefsFile: Play.Prefs(("coinCount", 5)));
-            Play.Click("EndGameUI/purchaseBar/Button");
-            Assert.Equal(5, Singleton<PlayerData>.Inst.coinCount.val);
+        EndGameUI end = Play.EndRound(prefsFile: Play.Prefs(("coinCount", 5)));
+        Play.Click("EndGameUI/purchaseBar/Button");
+        Assert.Equal(5, Singleton<PlayerData>.Inst.coinCount.val);
 
-            SDKManager.answerPaidForTests = true;
-            Play.Click("EndGameUI/purchaseBar/Button");
-            Assert.Equal(1005, Singleton<PlayerData>.Inst.coinCount.val);
-            Assert.Equal("1005", end.finalCoin.text);
-        }
-        finally
-        {
-            SDKManager.answerPaidForTests = false;
-        }
+        SDKManager.answerPaidForTests = true;
+        Play.Click("EndGameUI/purchaseBar/Button");
+        Assert.Equal(1005, Singleton<PlayerData>.Inst.coinCount.val);
+        Assert.Equal("1005", end.finalCoin.text);
     }
 }

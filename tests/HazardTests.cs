@@ -123,8 +123,8 @@ public class HazardTests
         Play.Wait(4f);
 
         Assert.InRange(Play.Session.globalFrogCount, 1, 4);
-        Frog frog = Object.FindObjectsOfType<Frog>().FirstOrDefault();
-        Assert.True(frog == null || frog.transform.position.z < 36 || Play.Leader == null);
+        // Off the leaf, hopping at the leader (or it got there).
+        Assert.True(Play.Leader == null || Object.FindObjectsOfType<Frog>().Any(f => f.transform.position.RoundToInt() != new IntVec2(2, 36)));
     }
 
     [Fact]

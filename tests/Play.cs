@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,13 +19,32 @@ public static class Play
         return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cube-tests-" + Guid.NewGuid().ToString("N") + ".json");
     }
 
+    static Dictionary<FieldInfo, object> firstStatics;
+
+    /// <summary>Notes the game's statics as a new process has them, before any test runs.</summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void NoteFirstStatics()
+    {
+        Type[] types = typeof(Map).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
+        foreach (Type t in types) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+        firstStatics = types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+    }
+
+    /// <summary>A new launch is a new process: the game's statics and the social platform start anew
+    /// (an object held in a static, a new one of its kind).</summary>
+    static void FreshStatics()
+    {
+        foreach (var first in firstStatics)
+            first.Key.SetValue(null, first.Value is UnityEngine.Object o ? Activator.CreateInstance(o.GetType(), true) : first.Value);
+        UnityEngine.SocialPlatforms.Social.Active = new UnityEngine.SocialPlatforms.Local();
+    }
+
     /// <summary>A fresh launch of the game: the scene built, one frame run.</summary>
     public static void Launch(int seed = 1, string prefsFile = null)
     {
         EngineLoop.ClearScene();
-        // A new launch is a new process: the game's statics (and the social platform) start anew.
-        foreach (Type type in typeof(Map).Assembly.GetTypes().Append(typeof(UnityEngine.SocialPlatforms.Social)))
-            if (!type.ContainsGenericParameters) type.TypeInitializer?.Invoke(null, null);
+        FreshStatics();
         Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsFile ?? NewPrefsFile());
         UnityEngine.Random.InitState(seed);
         GameScene.Build();
@@ -106,10 +127,12 @@ public static class Play
         return path;
     }
 
-    /// <summary>A round that scores score rows, the last onto a nail board; the continue is declined.</summary>
-    public static EndGameUI EndRound(int score = 3, int seed = 1, string prefsFile = null)
+    /// <summary>A round that scores score rows, the last onto a nail board; the continue is declined.
+    /// Before the round ends, setup runs (to load an ad, say).</summary>
+    public static EndGameUI EndRound(int score = 3, int seed = 1, string prefsFile = null, Action setup = null)
     {
         StartRound(seed, prefsFile);
+        setup?.Invoke();
         Path(0, 31, 29 + score, (30 + score, TileType.NAIL_BOARD));
         RunTo(30 + score);
         Wait(1.1f);

@@ -19,9 +19,13 @@ public class SkillTests
     {
         Play.StartRoundWith("castle");
         Play.SetTile(0, 31, TileType.TREE);
-        Play.Wait(2.1f);
-        var arrows = Object.FindObjectsOfType<BulletStraight>();
-        Assert.NotEmpty(arrows);
+        var arrows = new System.Collections.Generic.HashSet<BulletStraight>();
+        for (int i = 0; i < 210; i++)
+        {
+            EngineLoop.Step();
+            arrows.UnionWith(Object.FindObjectsOfType<BulletStraight>());
+        }
+        Assert.InRange(arrows.Count, 3, 4);
         Assert.All(arrows, a => Assert.Equal(LayerMask.NameToLayer("PlayerBullet"), a.gameObject.layer));
 
         Play.StartRoundWith("bronman");
