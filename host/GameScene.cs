@@ -116,8 +116,9 @@ public static class GameScene
         Label("keyText", view.transform, "0");
         Button("cleanPauseIcon", view.transform, hud, "OnClickPauseClean").gameObject.AddComponent<Image>();
         Button("leaveButton", view.transform, hud, "OnClickPause");
-        UI("keyLeft", view.transform);
-        UI("keyRight", view.transform);
+        // The on-screen keys: pressed and released with `call CubeController OnLeftDown` and so on.
+        UI("keyLeft", view.transform, typeof(Button));
+        UI("keyRight", view.transform, typeof(Button));
         hud.fontEffectPars = new ParticleSystem[3];
         hud.fontEffectMasks = new GameObject[3];
         for (int i = 0; i < 3; i++)

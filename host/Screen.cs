@@ -24,25 +24,38 @@ public static class Screen
     public static string Show()
     {
         var s = new StringBuilder();
-        Transform stack = Singleton<UIStack>.Inst.transform;
-        var views = stack.GetComponentsInChildren<StackableView>(true).Select(v => v.name.Replace("(Clone)", "") + (v.gameObject.activeSelf ? "" : " (hidden)"));
-        s.AppendLine("UI stack: " + string.Join(" > ", views));
+        UIStack stack = Object.FindObjectOfType<UIStack>();
+        if (stack != null)
+        {
+            var views = stack.GetComponentsInChildren<StackableView>(true).Select(v => v.name.Replace("(Clone)", "") + (v.gameObject.activeSelf ? "" : " (hidden)"));
+            s.AppendLine("UI stack: " + string.Join(" > ", views));
+        }
         foreach (Text text in Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text.Length > 0))
             s.AppendLine("  " + text.transform.parent.name.Replace("(Clone)", "") + "/" + text.name + ": " + text.text);
+        var buttons = Object.FindObjectsOfType<Selectable>().Where(b => b.GetComponentInParent<StackableView>() != null || b.GetComponentInParent<RecordingUI>() != null)
+            .Select(b => b.name + (b is Toggle t ? (t.isOn ? " [on]" : " [off]") : "") + (b.interactable ? "" : " (disabled)"));
+        if (buttons.Any()) s.AppendLine("  buttons: " + string.Join(", ", buttons));
+        foreach (TestRoll roll in Object.FindObjectsOfType<TestRoll>())
+            s.AppendLine("showing: " + roll.name.Replace("(Clone)", "") + " rolling, turned " + roll.transform.Find("anchor/default").localRotation.eulerAngles);
 
-        GameSession session = Singleton<GameManager>.Inst.session;
-        var friends = (List<Cube>)typeof(CubeController).GetField("friends", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<CubeController>.Inst);
-        if (session != null)
-            s.AppendLine(string.Format("session: score {0}, coins {1}, keys {2}, friends {3}; time scale {4:0.##}",
-                session.score, session.coinCount, session.keyCount, friends.Count, Time.timeScale));
+        GameManager game = Object.FindObjectOfType<GameManager>();
+        CubeController controller = Object.FindObjectOfType<CubeController>();
+        if (game != null && game.session != null)
+        {
+            int friends = controller == null ? 0 : ((List<Cube>)typeof(CubeController).GetField("friends", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller)).Count;
+            s.AppendLine(string.Format("session: score {0}, best before {1}, coins {2}, keys {3}, friends {4}; time scale {5:0.##}",
+                game.session.score, game.session.prevHighestScore, game.session.coinCount, game.session.keyCount, friends, Time.timeScale));
+        }
 
-        Cube leader = Singleton<CubeController>.Inst.leaderCube;
+        Cube leader = controller == null ? null : controller.leaderCube;
         IntVec2 center = Global.startPos;
         if (leader != null)
         {
             center = leader.transform.position.RoundToInt();
             s.AppendLine(string.Format("leader: {0} (hp {1}) on tile ({2}) at {3}", leader.spec.resId, leader.hp, center, leader.transform.position));
         }
+        else foreach (Cube cube in Object.FindObjectsOfType<Cube>().Where(c => c.spec != null))
+            s.AppendLine(string.Format("cube: {0} on tile ({1})", cube.spec.resId, cube.transform.position.RoundToInt()));
         if (GameObject.Find("ROOT") != null) ShowMap(s, center, leader);
         return s.ToString();
     }

@@ -59,13 +59,14 @@ namespace UnityEngine
         public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
     }
 
+    /// <summary>The managed heap stands for Mono's; the process's working set for the memory reserved.</summary>
     public static class Profiler
     {
-        public static long GetMonoHeapSize() { return GC.GetGCMemoryInfo().HeapSizeBytes; }
+        public static long GetMonoHeapSize() { return Math.Max(GC.GetGCMemoryInfo().HeapSizeBytes, GetMonoUsedSize()); }
         public static long GetMonoUsedSize() { return GC.GetTotalMemory(false); }
-        public static long GetTotalReservedMemory() { return GC.GetGCMemoryInfo().TotalCommittedBytes; }
-        public static long GetTotalAllocatedMemory() { return GC.GetTotalAllocatedBytes(); }
-        public static long GetTotalUnusedReservedMemory() { return Math.Max(0, GetTotalReservedMemory() - GetMonoUsedSize()); }
+        public static long GetTotalReservedMemory() { return Environment.WorkingSet; }
+        public static long GetTotalAllocatedMemory() { return Math.Max(GC.GetGCMemoryInfo().TotalCommittedBytes, GetMonoUsedSize()); }
+        public static long GetTotalUnusedReservedMemory() { return Math.Max(0, GetTotalReservedMemory() - GetTotalAllocatedMemory()); }
     }
 
     public static class PlayerPrefs
