@@ -41,5 +41,9 @@ public class StageTests
 
         Assert.InRange(y, 70, 119);
         Assert.NotNull(Play.Map[new IntVec2(0, 130)]);
+        // On the way, a stage put a cube waiting ahead with its HelpMe bubble.
+        TextBubble bubble = Play.Find<TextBubble>();
+        Assert.NotNull(bubble);
+        Assert.Equal(0.5f, bubble.GetComponentInParent<Cube>().transform.position.y, 2);
     }
 }
