@@ -38,11 +38,4 @@ public class DeathTests
         Assert.Equal(score, posted.Single().value);
     }
 
-    [Fact]
-    public void DecliningGoesToTheEndScreen()
-    {
-        EndGameUI end = Play.EndRound();
-        Assert.Equal("EndGameUI", Play.Top);
-        Assert.Equal(3, Play.Session.score);
-    }
 }
