@@ -37,5 +37,4 @@ public class DeathTests
         PlayGamesPlatform.Instance.LoadScores("LEADERBOARD_ID_PLACEHOLDER", scores => posted = scores);
         Assert.Equal(score, posted.Single().value);
     }
-
 }

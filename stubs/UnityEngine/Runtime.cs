@@ -80,7 +80,7 @@ namespace UnityEngine
             {
                 string path = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
                 return string.IsNullOrEmpty(path)
-                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".cube-runner", "playerprefs.json")
+                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".rolling-cubes", "playerprefs.json")
                     : path;
             }
         }
