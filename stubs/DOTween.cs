@@ -13,17 +13,16 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, OutQuad, InCubic, InBack, OutBack, OutExpo }
+    public enum Ease { Linear, OutQuad, InCubic, InBack, OutBack, OutExpo }
 
-    public enum LoopType { Restart, Yoyo }
+    public enum LoopType { Restart }
 
     public abstract class Tween
     {
         internal float duration;
         internal float delay;
         internal int loops = 1;
-        internal LoopType loopType;
-        internal Ease ease;
+        internal Ease ease = Ease.OutQuad;
         internal bool autoKill = true;
         internal UnityEngine.Object target;
         internal TweenCallback onComplete;
@@ -81,9 +80,7 @@ namespace DG.Tweening
         internal virtual void Render(float time)
         {
             float local = LocalTime(time, out int loop);
-            float t = duration <= 0 ? 1 : local / duration;
-            if (loopType == LoopType.Yoyo && loop % 2 == 1) t = 1 - t;
-            Apply(Evaluate(ease == Ease.Unset ? Ease.OutQuad : ease, t));
+            Apply(Evaluate(ease, duration <= 0 ? 1 : local / duration));
         }
 
         /// <summary>The time within the current loop, which is counted in loop.</summary>
@@ -268,7 +265,6 @@ namespace DG.Tweening
         public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
         {
             t.loops = loops == 0 ? 1 : loops;
-            t.loopType = loopType;
             return t;
         }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
@@ -378,8 +374,7 @@ namespace DG.Tweening
         public static Tweener DOColor(this Image image, Color endValue, float duration)
         {
             Color from = Color.white;
-            return DOTween.Make(image, duration, () => from = image.color,
-                e => image.color = new Color(Lerp(from.r, endValue.r, e), Lerp(from.g, endValue.g, e), Lerp(from.b, endValue.b, e), Lerp(from.a, endValue.a, e)));
+            return DOTween.Make(image, duration, () => from = image.color, e => image.color = Color.Lerp(from, endValue, e));
         }
     }
 }

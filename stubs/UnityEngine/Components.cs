@@ -56,12 +56,11 @@ namespace UnityEngine
     {
         public float duration = 1f;
         public float startLifetime = 1f;
-        public bool loop;
         float emitEnd = float.NegativeInfinity;
 
         public bool isPlaying { get { return Time.time < emitEnd; } }
 
-        public void Play() { emitEnd = loop ? float.PositiveInfinity : Time.time + duration; }
+        public void Play() { emitEnd = Time.time + duration; }
         public void Stop() { emitEnd = Mathf.Min(emitEnd, Time.time); }
         /// <summary>Still emitting, or particles emitted last are still alive.</summary>
         public bool IsAlive(bool withChildren = true) { return Time.time < emitEnd + startLifetime; }
@@ -85,10 +84,9 @@ namespace UnityEngine
         public void Stop() { playEnd = float.NegativeInfinity; }
     }
 
+    /// <summary>Nothing is animated: playing a state has no effect to read back.</summary>
     public class Animator : Behaviour
     {
-        public string currentState { get; private set; }
-
-        public void Play(string stateName) { currentState = stateName; }
+        public void Play(string stateName) { }
     }
 }

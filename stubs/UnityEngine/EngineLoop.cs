@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime = 0.02f;
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
@@ -62,7 +61,6 @@ namespace UnityEngine
             // Destroys asked for between frames (by the host's input) belong to the frame before.
             ProcessDestroys();
             Time.frameCount++;
-            Time.unscaledDeltaTime = frameTime;
             Time.unscaledTime += frameTime;
             float scaled = frameTime * Time.timeScale;
             Time.time += scaled;
@@ -141,13 +139,7 @@ namespace UnityEngine
                 go.inScene = false;
                 go.activeState = false;
                 objects.Remove(go);
-                foreach (Component c in go.components)
-                {
-                    if (c is MonoBehaviour mb) behaviours.Remove(mb);
-                    if (c is Collider col) Physics.colliders.Remove(col);
-                    if (c is Rigidbody rb) Physics.bodies.Remove(rb);
-                    if (c is Camera cam) Camera.all.Remove(cam);
-                }
+                foreach (Component c in go.components) Register(c, false);
             }
         }
 
@@ -198,12 +190,19 @@ namespace UnityEngine
             RefreshActivation(root);
         }
 
-        static void Register(Component c)
+        /// <summary>Enters a component in (or, with add false, takes it out of) the lists the loop runs over.</summary>
+        static void Register(Component c, bool add = true)
         {
-            if (c is MonoBehaviour mb) behaviours.Add(mb);
-            if (c is Collider col) Physics.colliders.Add(col);
-            if (c is Rigidbody rb) Physics.bodies.Add(rb);
-            if (c is Camera cam) Camera.all.Add(cam);
+            if (c is MonoBehaviour mb) Enlist(behaviours, mb, add);
+            if (c is Collider col) Enlist(Physics.colliders, col, add);
+            if (c is Rigidbody rb) Enlist(Physics.bodies, rb, add);
+            if (c is Camera cam) Enlist(Camera.all, cam, add);
+        }
+
+        static void Enlist<T>(List<T> list, T item, bool add)
+        {
+            if (add) list.Add(item);
+            else list.Remove(item);
         }
 
         internal static void OnAttached(Component c)

@@ -139,9 +139,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            var found = new List<T>();
-            GetComponentsInChildren(includeInactive, found);
-            return found.FirstOrDefault();
+            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {

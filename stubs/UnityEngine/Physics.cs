@@ -13,7 +13,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
 
         internal virtual Bounds WorldBounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
@@ -46,7 +45,6 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public Vector3 angularVelocity;
-        public bool useGravity = true;
         public bool isKinematic;
         public bool detectCollisions = true;
 
@@ -63,7 +61,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
@@ -90,7 +87,7 @@ namespace UnityEngine
             foreach (Collider c in colliders.ToArray())
             {
                 if (c.Live && Intersect(c.WorldBounds, origin, dir, out float dist, out Vector3 normal) && dist <= maxDistance)
-                    hits.Add(new RaycastHit { collider = c, distance = dist, point = origin + dir * dist, normal = normal });
+                    hits.Add(new RaycastHit { collider = c, distance = dist, normal = normal });
             }
             return hits.ToArray();
         }
@@ -140,7 +137,7 @@ namespace UnityEngine
             foreach (Rigidbody rb in bodies.ToArray())
             {
                 if (!rb || rb.isKinematic || !rb.gameObject.activeInHierarchy) continue;
-                if (rb.useGravity) rb.velocity += gravity * dt;
+                rb.velocity += gravity * dt;
                 rb.position += rb.velocity * dt;
                 float angle = rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg;
                 if (angle > 0) rb.rotation = Quaternion.AngleAxis(angle, rb.angularVelocity) * rb.rotation;
