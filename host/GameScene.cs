@@ -37,9 +37,13 @@ public static class GameScene
     static GameObject BuildRoot()
     {
         GameObject root = Node("ROOT", null);
-        Wire(Node("Map", root.transform, typeof(Map)).GetComponent<Map>(), "sea1", "sea2");
+        GameObject map = Node("Map", root.transform, typeof(Map));
+        Node("sea1", map.transform);
+        Node("sea2", map.transform);
+        Wire(map.GetComponent<Map>());
         GameObject weather = Node("WeatherSystem", root.transform, typeof(WeatherSystem));
-        Wire(weather.GetComponent<WeatherSystem>(), "rain:ParticleSystem");
+        Node("rain", weather.transform, typeof(ParticleSystem));
+        Wire(weather.GetComponent<WeatherSystem>());
         return root;
     }
 
@@ -405,16 +409,10 @@ public static class GameScene
     /// <summary>
     /// Fills a component's empty inspector fields (public or [SerializeField]) of object types from
     /// the children named after them, else with the first component of the field's type in its own
-    /// object or its children. "name:Type" makes the named child first.
+    /// object or its children.
     /// </summary>
-    static void Wire(Component component, params string[] make)
+    static void Wire(Component component)
     {
-        foreach (string spec in make)
-        {
-            string[] parts = spec.Split(':');
-            if (component.transform.Find(parts[0]) == null)
-                Node(parts[0], component.transform, parts.Length > 1 ? new[] { typeof(Camera).Assembly.GetType("UnityEngine." + parts[1]) } : new Type[0]);
-        }
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         foreach (FieldInfo f in component.GetType().GetFields(all))
         {
