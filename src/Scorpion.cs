@@ -4,10 +4,10 @@ public class Scorpion : MonoBehaviour {
     public bool HitOnce { get; set; }
 
     public void Die() {
-        GameObject particle = Instantiate(Singleton<ResKeeper>.Inst.ScorpionParticle);
+        ParticleSystem particle = Instantiate(Singleton<ResKeeper>.Inst.ScorpionParticle).GetComponent<ParticleSystem>();
         particle.transform.position = transform.position;
-        particle.GetComponent<ParticleSystem>().Play();
-        particle.AddComponent<ParticleAutoDestruct>();
+        particle.Play();
+        Destroy(particle.gameObject, particle.duration);
         Destroy(gameObject);
     }
 }

@@ -40,9 +40,10 @@ public class ShooterFlower : MonoBehaviour {
     }
 
     public void Die() {
-        GameObject particle = (GameObject)Instantiate(Singleton<ResKeeper>.Inst.GrassParticle, transform.position, Quaternion.identity);
-        particle.GetComponent<ParticleSystem>().Play();
-        particle.AddComponent<ParticleAutoDestruct>();
+        ParticleSystem particle = Instantiate(Singleton<ResKeeper>.Inst.GrassParticle).GetComponent<ParticleSystem>();
+        particle.transform.position = transform.position;
+        particle.Play();
+        Destroy(particle.gameObject, particle.duration);
         Singleton<MapPoolManager>.Inst.PoolDestroy(gameObject);
     }
 }

@@ -56,8 +56,7 @@ public class EndScreenTests
     [Fact]
     public void RateUsMarksRatedAndShareLeaderboardAndSettingsOpen()
     {
-        var logs = new System.Collections.Generic.List<string>();
-        Application.logMessageReceived += (text, stack, type) => logs.Add(text);
+        var logs = Play.Logs();
         Play.EndRound();
         Play.Click("EndGameUI/rateUsBar/Button");
         Assert.Equal(1, Singleton<PlayerData>.Inst.rated.val);

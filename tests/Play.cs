@@ -75,6 +75,14 @@ public static class Play
         Wait(0.1f);
     }
 
+    /// <summary>The log lines printed from now on.</summary>
+    public static List<string> Logs()
+    {
+        var logs = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => logs.Add(text);
+        return logs;
+    }
+
     public static void Wait(float seconds) { EngineLoop.Run(seconds); }
 
     public static object Call(string target, string method, params string[] args) { return Program.Call(target, method, args); }

@@ -8,17 +8,10 @@ using Xunit;
 
 public class ServiceTests
 {
-    static List<string> Logs()
-    {
-        var logs = new List<string>();
-        Application.logMessageReceived += (text, stack, type) => logs.Add(text);
-        return logs;
-    }
-
     [Fact]
     public void TheRecordingToggleRecordsTheRoundAndTheEndStopsItAndOffersSharing()
     {
-        List<string> logs = Logs();
+        List<string> logs = Play.Logs();
         Play.StartRound();
         RecordingUI ui = Singleton<RecordingUI>.Inst;
         Play.Click("RecordingUI/toggle");
@@ -39,7 +32,7 @@ public class ServiceTests
     [Fact]
     public void PlayGamesSignsInPostsScoresKeepsAchievementsAndSignsOut()
     {
-        List<string> logs = Logs();
+        List<string> logs = Play.Logs();
         Play.Launch();
         GoogleGameCenter center = GoogleGameCenter.Inst;
         center.UnlockAchievement("first");
@@ -75,7 +68,7 @@ public class ServiceTests
     [Fact]
     public void AnalyticsSendsTheLaunchScreenAndEachEvent()
     {
-        List<string> logs = Logs();
+        List<string> logs = Play.Logs();
         Play.Launch();
         Assert.Contains("[GoogleAnalyticsV4] screen: Launch game", logs);
         Play.Call("MyGoogleAnalytics", "GameStart");

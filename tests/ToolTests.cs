@@ -47,8 +47,7 @@ public class ToolTests
     [Fact]
     public void MemoryFiguresArePrintedAndThePatternBackgroundFitsItsRect()
     {
-        var logs = new List<string>();
-        Application.logMessageReceived += (text, stack, type) => logs.Add(text);
+        var logs = Play.Logs();
         Play.Launch();
         Play.Wait(0.1f);
         Play.Call("Utils", "DumpMemoryStats");
