@@ -38,6 +38,6 @@ public class PauseUI : StackableView
         // time frozen.
         Time.timeScale = oldTimeScale;
         Singleton<UIStack>.Inst.Pop();
-        Singleton<GameManager>.Inst.EndGameSession(Singleton<PlayerData>.Inst.activeCubeResId.val, new IntVec2());
+        Singleton<GameManager>.Inst.EndGameSession(Singleton<PlayerData>.Inst.activeCubeResId.val, new IntVec2(), forceDirectExit: true);
     }
 }

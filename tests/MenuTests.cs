@@ -31,13 +31,18 @@ public class MenuTests
     }
 
     [Fact]
-    public void LeavingFromPauseGivesTimeBackAndEndsTheRoundWithTheContinueOffer()
+    public void LeavingFromPauseGivesTimeBackAndGoesStraightToTheEndScreen()
     {
         Play.StartRound();
+        Play.Path(0, 31, 33);
+        Play.RunTo(33);
         Play.Call("InGameUI", "OnClickPause");
         Play.Click("PauseUI/noBar");
         Assert.Equal(1f, Time.timeScale);
-        Assert.Equal("ContinueUI", Play.Top);
+        Assert.Equal("EndGameUI", Play.Top);
+        Play.Wait(2f);
+        Assert.True(Play.Session.score >= 3);
+        Assert.Equal(Play.Session.score.ToString(), Play.Find<EndGameUI>().finalScore.text);
     }
 
     [Fact]
