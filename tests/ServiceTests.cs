@@ -21,7 +21,6 @@ public class ServiceTests
 
         Play.Call("InGameUI", "OnClickPause");
         Play.Click("PauseUI/noBar");
-        Play.Call("ContinueUI", "OnClickDecline");
         Assert.False(Everyplay.IsRecording());
         Assert.Contains("[Everyplay] sharing modal", logs);
         Assert.Equal(RecordingManager.Status.Ready, Singleton<RecordingManager>.Inst.status);
