@@ -212,7 +212,7 @@ public class Map : MonoBehaviour
                 if (stage.randomEvent == MapExt.StageEvent.BunnyGiant || stage.randomEvent == MapExt.StageEvent.FrogRain) {
                     if (Singleton<PlayerData>.Inst.effectiveGameCount.val <= 8) {
                         Debug.Log ("Not enough games played, skipping special levels.");
-                        continue;
+                        stage = prevStage;
                     }
                 }
             } while (stage == prevStage);

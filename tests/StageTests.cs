@@ -46,4 +46,20 @@ public class StageTests
         Assert.NotNull(bubble);
         Assert.Equal(0.5f, bubble.GetComponentInParent<Cube>().transform.position.y, 2);
     }
+
+    [Fact]
+    public void ANewPlayerMeetsNoGiantBunnyOrFrogRainStage()
+    {
+        // Seed 3 draws a special stage for the fresh player: it is drawn again.
+        var logs = Play.Logs();
+        Play.StartRound(seed: 3);
+        for (int y = 36; y < 400; y++)
+        {
+            Play.Leader.transform.position = new Vector3(0, 0.5f, y);
+            EngineLoop.Step();
+            Assert.False(Play.Find<WeatherSystem>().rain.gameObject.activeSelf);
+            Assert.Null(Play.Find<BunnyKing>());
+        }
+        Assert.Contains("Not enough games played, skipping special levels.", logs);
+    }
 }
