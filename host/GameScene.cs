@@ -314,12 +314,11 @@ public static class GameScene
         Tile("trunk_01", typeof(Trunk), typeof(BoxCollider));
         Tile("key", typeof(Key), typeof(BoxCollider)).GetComponent<BoxCollider>().size = Vector3.one * 0.6f;
         Node("top", Tile("chest", typeof(Chest), typeof(BoxCollider)).transform);
-        GameObject bullet = Tile("flower_bullet", typeof(BoxCollider));
-        bullet.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        GameObject bullet = Flying("flower_bullet", 0.3f);
         Tile("shooter_flower_animated", typeof(ShooterFlower), typeof(BoxCollider)).GetComponent<ShooterFlower>().bulletPrefab = bullet;
-        Tile("castle_arrow", typeof(BoxCollider)).GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
-        Tile("bullet_fist", typeof(BoxCollider)).GetComponent<BoxCollider>().size = Vector3.one * 0.4f;
-        Tile("bee", typeof(Bee), typeof(BoxCollider)).GetComponent<BoxCollider>().size = Vector3.one * 0.6f;
+        Flying("castle_arrow", 0.3f);
+        Flying("bullet_fist", 0.4f);
+        Flying("bee", 0.6f, typeof(Bee));
         GameObject frog = Tile("frog", typeof(Frog), typeof(BoxCollider));
         frog.GetComponent<BoxCollider>().size = Vector3.one * 0.8f;
         Node("anchor", frog.transform);
@@ -350,6 +349,15 @@ public static class GameScene
     }
 
     static readonly System.Collections.Generic.List<GameObject> tiles = new System.Collections.Generic.List<GameObject>();
+
+    /// <summary>A map object that flies at its own height (bullets, bees): its box is centred on it.</summary>
+    static GameObject Flying(string name, float size, params Type[] components)
+    {
+        GameObject o = Tile(name, components.Append(typeof(BoxCollider)).ToArray());
+        o.GetComponent<BoxCollider>().center = Vector3.zero;
+        o.GetComponent<BoxCollider>().size = Vector3.one * size;
+        return o;
+    }
 
     /// <summary>A map object prefab under Floors/ (registered once built), its box standing on the floor.</summary>
     static GameObject Tile(string name, params Type[] components)

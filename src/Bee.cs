@@ -31,4 +31,13 @@ public class Bee : MonoBehaviour {
         Destroy(particle.gameObject, particle.duration);
         Singleton<MapPoolManager>.Inst.PoolDestroy(gameObject);
     }
+
+    /// <summary>
+    /// Dies when a bullet of the PlayerBullet layer enters it, as Frog does; enemy bullets pass.
+    /// </summary>
+    void OnTriggerEnter(Collider col) {
+        if (col.GetComponent<BulletStraight>() != null && col.gameObject.layer == LayerMask.NameToLayer("PlayerBullet")) {
+            Die();
+        }
+    }
 }

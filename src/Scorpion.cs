@@ -10,4 +10,13 @@ public class Scorpion : MonoBehaviour {
         Destroy(particle.gameObject, particle.duration);
         Destroy(gameObject);
     }
+
+    /// <summary>
+    /// Dies when a bullet of the PlayerBullet layer enters it, as Frog does; enemy bullets pass.
+    /// </summary>
+    void OnTriggerEnter(Collider col) {
+        if (col.GetComponent<BulletStraight>() != null && col.gameObject.layer == LayerMask.NameToLayer("PlayerBullet")) {
+            Die();
+        }
+    }
 }

@@ -24,4 +24,13 @@ public class Snake : MonoBehaviour {
         Destroy(tail.gameObject);
         Destroy(gameObject);
     }
+
+    /// <summary>
+    /// Dies when a bullet of the PlayerBullet layer enters it, as Frog does; enemy bullets pass.
+    /// </summary>
+    void OnTriggerEnter(Collider col) {
+        if (col.GetComponent<BulletStraight>() != null && col.gameObject.layer == LayerMask.NameToLayer("PlayerBullet")) {
+            Die();
+        }
+    }
 }

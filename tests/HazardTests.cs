@@ -104,11 +104,16 @@ public class HazardTests
         Play.StartRound();
         Play.SetTile(0, 31, TileType.TREE);
         Play.Map.CreateShooterFlower(new IntVec2(0, 35));
+        // The flower's bullet passes a bee on its way.
+        GameObject bee = Play.Map.CreateBee(new IntVec2(0, 33), new IntVec2(0, 1));
+        bee.GetComponent<Bee>().velocity = Vector3.zero;
         for (int i = 0; i < 300 && Play.Find<BulletStraight>() == null; i++) EngineLoop.Step();
         BulletStraight bullet = Play.Find<BulletStraight>();
         Assert.NotNull(bullet);
         Assert.Equal(LayerMask.NameToLayer("EnemyBullet"), bullet.gameObject.layer);
-        Play.Wait(2f);
+        Play.Wait(1f);
+        Assert.True(bullet.transform.position.z < 32.5f && bee.activeInHierarchy);
+        Play.Wait(1f);
         Assert.True(Play.Leader == null);
     }
 

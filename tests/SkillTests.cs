@@ -15,7 +15,7 @@ public class SkillTests
     }
 
     [Fact]
-    public void CastleShootsArrowsAndBronmanAFistEveryFourthStep()
+    public void CastleShootsArrowsAndBronmanAFistEveryFourthStepAndTheyKillTheEnemiesTheyHit()
     {
         Play.StartRoundWith("castle");
         Play.SetTile(0, 31, TileType.TREE);
@@ -27,6 +27,14 @@ public class SkillTests
         }
         Assert.InRange(arrows.Count, 3, 4);
         Assert.All(arrows, a => Assert.Equal(LayerMask.NameToLayer("PlayerBullet"), a.gameObject.layer));
+        // An arrow kills the bee in its way.
+        BulletStraight arrow = null;
+        while ((arrow = Object.FindObjectsOfType<BulletStraight>().FirstOrDefault(a => !arrows.Contains(a))) == null) EngineLoop.Step();
+        GameObject bee = Play.Map.CreateBee(new IntVec2(0, 33), new IntVec2(0, 1));
+        bee.GetComponent<Bee>().velocity = Vector3.zero;
+        bee.transform.position = arrow.transform.position + arrow.transform.forward * 2;
+        Play.Wait(0.5f);
+        Assert.True(bee == null || !bee.activeInHierarchy);
 
         Play.StartRoundWith("bronman");
         Play.Path(0, 31, 40);
@@ -35,6 +43,11 @@ public class SkillTests
         Assert.Null(GameObject.Find("bullet_fist(Clone)"));
         while (Play.Leader.transform.position.z < 34) EngineLoop.Step();
         Assert.NotNull(GameObject.Find("bullet_fist(Clone)"));
+        // The fist kills the shooter flower ahead.
+        Play.Call("CubeController", "OnForwardDown");
+        ShooterFlower flower = Play.Map.CreateShooterFlower(new IntVec2(0, 38)).GetComponentInChildren<ShooterFlower>();
+        Play.Wait(0.7f);
+        Assert.True(flower == null || !flower.gameObject.activeInHierarchy);
     }
 
     [Fact]
