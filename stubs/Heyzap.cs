@@ -1,12 +1,13 @@
-// Stand-in for the Heyzap ads SDK: Fetch loads an ad, IsAvailable says whether one is loaded,
-// Show plays it at once and uses it up. Nothing is downloaded or shown on a screen.
+// Stand-in for the Heyzap ads SDK: as the started network has, an ad of each kind is ready from
+// launch; IsAvailable says whether one is loaded, Show plays it at once and uses it up, and Fetch
+// loads the next. Nothing is downloaded or shown on a screen.
 using UnityEngine;
 
 namespace Heyzap
 {
     public static class HZInterstitialAd
     {
-        static bool loaded;
+        static bool loaded = true;
 
         public static void Fetch() { loaded = true; }
         public static bool IsAvailable() { return loaded; }
@@ -23,7 +24,7 @@ namespace Heyzap
     {
         public delegate void AdDisplayListener(string state, string tag);
 
-        static bool loaded;
+        static bool loaded = true;
         static AdDisplayListener listener;
 
         public static void Fetch() { loaded = true; }

@@ -37,8 +37,8 @@ public class EndScreenTests
         Assert.True(Shown(end.freeCoinsBar));
         Assert.Equal("Tap for free coins", end.freeCoinsBar.GetComponentInChildren<Text>().text);
 
-        // A loaded video: offered while fewer than two bars show, for half the round's coins, at least 20.
-        end = Play.EndRound(prefsFile: Play.Prefs(("rated", 1)), setup: HZIncentivizedAd.Fetch);
+        // The video ready from launch: offered while fewer than two bars show, for half the round's coins, at least 20.
+        end = Play.EndRound(prefsFile: Play.Prefs(("rated", 1)));
         Assert.True(Shown(end.videoForCoinsBar));
         Assert.Equal("Watch a video for 20 extra coins", end.videoForCoinsBar.GetComponentInChildren<Text>().text);
     }
@@ -70,22 +70,20 @@ public class EndScreenTests
     [Fact]
     public void PlayAgainLoadsANewRoundAndShowsAnInterstitialByItsRule()
     {
-        // Not loaded: one is fetched, and adScore counts the replay.
+        // The eighth game, adScore 4: the ad ready from launch is shown, the next is fetched, and
+        // adScore starts again.
+        var logs = Play.Logs();
         Play.EndRound(prefsFile: Play.Prefs(("gameCount", 7), ("adScore", 3)));
         Play.Click("EndGameUI/PlayButton");
-        Assert.Equal(4, Singleton<PlayerData>.Inst.adScore);
+        Assert.Contains("[Heyzap] interstitial shown", logs);
+        Assert.Equal(0, Singleton<PlayerData>.Inst.adScore);
         Assert.True(HZInterstitialAd.IsAvailable());
         Play.Wait(2.5f);
         Assert.Equal("PreviewUI", Play.Top);
         Assert.NotNull(Play.Find<Cube>());
 
-        // Loaded, the eighth game, adScore 4: shown, and adScore starts again.
-        Play.EndRound(prefsFile: Play.Prefs(("gameCount", 7), ("adScore", 3)), setup: HZInterstitialAd.Fetch);
-        Play.Click("EndGameUI/PlayButton");
-        Assert.Equal(0, Singleton<PlayerData>.Inst.adScore);
-
-        // Loaded but the seventh game: not shown.
-        Play.EndRound(prefsFile: Play.Prefs(("gameCount", 6), ("adScore", 9)), setup: HZInterstitialAd.Fetch);
+        // The seventh game: not shown, and adScore counts the replay.
+        Play.EndRound(prefsFile: Play.Prefs(("gameCount", 6), ("adScore", 9)));
         Play.Click("EndGameUI/PlayButton");
         Assert.Equal(10, Singleton<PlayerData>.Inst.adScore);
     }
@@ -120,7 +118,7 @@ public class EndScreenTests
     [Fact]
     public void TheVideoPaysItsExtraCoinsThroughCoinUI()
     {
-        Play.EndRound(prefsFile: Play.Prefs(("rated", 1), ("coinCount", 5)), setup: HZIncentivizedAd.Fetch);
+        EndGameUI end = Play.EndRound(prefsFile: Play.Prefs(("rated", 1), ("coinCount", 5)));
         Play.Click("EndGameUI/videoForCoinsBar/Button");
         Assert.Equal("CoinUI", Play.Top);
         Assert.Equal(25, Singleton<PlayerData>.Inst.coinCount.val);
@@ -129,6 +127,12 @@ public class EndScreenTests
         Play.Click("CoinUI/CloseButton");
         Play.Wait(0.1f);
         Assert.Equal("EndGameUI", Play.Top);
+        Assert.False(Shown(end.videoForCoinsBar));
+
+        // The next ad is offered at a later end screen.
+        Play.Click("EndGameUI/PlayButton");
+        Play.StartFromPreview();
+        Assert.True(Shown(Play.LoseRound().videoForCoinsBar));
     }
 
     [Fact]

@@ -55,6 +55,12 @@ public static class Play
     public static void StartRound(int seed = 1, string prefsFile = null)
     {
         Launch(seed, prefsFile);
+        StartFromPreview();
+    }
+
+    /// <summary>Past the loading screen, the round started from the preview.</summary>
+    public static void StartFromPreview()
+    {
         Wait(2.5f);
         Call("PreviewUI", "OnClickStart");
         Wait(0.1f);
@@ -135,12 +141,16 @@ public static class Play
         return path;
     }
 
-    /// <summary>A round that scores score rows, the last onto a nail board; the continue is declined.
-    /// Before the round ends, setup runs (to load an ad, say).</summary>
-    public static EndGameUI EndRound(int score = 3, int seed = 1, string prefsFile = null, Action setup = null)
+    /// <summary>A round that scores score rows, the last onto a nail board; the continue is declined.</summary>
+    public static EndGameUI EndRound(int score = 3, int seed = 1, string prefsFile = null)
     {
         StartRound(seed, prefsFile);
-        setup?.Invoke();
+        return LoseRound(score);
+    }
+
+    /// <summary>The running round scores score rows, the last onto a nail board; the continue is declined.</summary>
+    public static EndGameUI LoseRound(int score = 3)
+    {
         Path(0, 31, 29 + score, (30 + score, TileType.NAIL_BOARD));
         RunTo(30 + score);
         Wait(1.1f);
