@@ -56,7 +56,8 @@ public class HazardTests
     /// <summary>Carries the leader on through the stages, a row every rowSeconds, until found.</summary>
     static void CarryUntil(System.Func<bool> found, string prefs = null, float rowSeconds = 0.5f)
     {
-        for (int seed = 1; seed < 20 && !found(); seed++)
+        // The first launch comes before the first look, so nothing is found in an earlier test's scene.
+        for (int seed = 1; seed == 1 || seed < 20 && !found(); seed++)
         {
             Play.StartRound(seed, prefs);
             for (int y = 36; y < 400 && Play.Leader != null && !found(); y++)
