@@ -1,6 +1,7 @@
 // Stand-in for the I2 Localization plug-in (I2.Loc.LocalizationManager): the terms ship with the
 // game in Resources/I2Languages.csv, one row a term and one column a language (the first is the
-// default). Translations fill "{[NAME]}" from the registered parameter managers.
+// default). The chosen language is kept in PlayerPrefs and chosen again at the next launch.
+// Translations fill "{[NAME]}" from the registered parameter managers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,8 @@ namespace I2.Loc
         static List<string> languages;
         static Dictionary<string, string[]> terms;
         static string currentLanguage;
+        /// <summary>The PlayerPrefs key that keeps the chosen language.</summary>
+        const string LanguageKey = "I2Language";
 
         static void Load()
         {
@@ -30,7 +33,8 @@ namespace I2.Loc
             string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "I2Languages.csv"));
             languages = SplitCsv(lines[0]).Skip(1).ToList();
             terms = lines.Skip(1).Where(l => l.Trim().Length > 0).Select(SplitCsv).ToDictionary(f => f[0], f => f.Skip(1).ToArray());
-            currentLanguage = languages[0];
+            string kept = UnityEngine.PlayerPrefs.GetString(LanguageKey);
+            currentLanguage = languages.Contains(kept) ? kept : languages[0];
         }
 
         static string[] SplitCsv(string line)
@@ -48,6 +52,8 @@ namespace I2.Loc
                 Load();
                 if (!languages.Contains(value) || value == currentLanguage) return;
                 currentLanguage = value;
+                UnityEngine.PlayerPrefs.SetString(LanguageKey, value);
+                UnityEngine.PlayerPrefs.Save();
                 LocalizeAll(true);
             }
         }

@@ -140,14 +140,26 @@ public class MenuTests
     }
 
     [Fact]
-    public void LanguageButtonsSetAKnownLanguageAndIgnoreOthers()
+    public void LanguageButtonsSwitchTheTextsAndALanguageTheFileLacksIsIgnored()
     {
         Play.EndRound();
         Play.Click("EndGameUI/ConfigButton");
         Play.Click("ConfigUI/Korean");
-        Assert.Equal("English", LocalizationManager.CurrentLanguage);
-        Play.Click("ConfigUI/English");
-        Assert.Equal("English", LocalizationManager.CurrentLanguage);
+        Assert.Equal("Korean", LocalizationManager.CurrentLanguage);
+        Play.Click("ConfigUI/CloseButton");
+        Play.Wait(0.1f);
+        Play.Click("EndGameUI/PlayButton");
+        Play.StartFromPreview();
+        Play.Call("InGameUI", "OnClickPause");
+        Assert.Equal("나가기", Play.Find<PauseUI>().noBar.GetComponentInChildren<Text>().text);
+
+        SetLanguage unknown = new GameObject("Japanese").AddComponent<SetLanguage>();
+        unknown._Language = "Japanese";
+        unknown.ApplyLanguage();
+        Assert.Equal("Korean", LocalizationManager.CurrentLanguage);
         Assert.True(LocalizationManager.HasLanguage("English (Canada)"));
+        // A kept language that the file lacks: the first column.
+        Play.Launch(prefsFile: Play.Prefs(("I2Language", "Japanese")));
+        Assert.Equal("English", LocalizationManager.CurrentLanguage);
     }
 }

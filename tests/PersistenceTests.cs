@@ -11,6 +11,7 @@ public class PersistenceTests
         for (int i = 0; i < 20; i++) Play.Click("EndGameUI/freeCoinsBar/Button");
         Play.Click("EndGameUI/ConfigButton");
         Play.Click("ConfigUI/soundToggle");
+        Play.Click("ConfigUI/Korean");
         Play.Click("ConfigUI/CloseButton");
         Play.Wait(0.1f);
         Play.Click("EndGameUI/cubeForCoinsBar/Button");
@@ -26,6 +27,7 @@ public class PersistenceTests
         Assert.True(data.HasCube("box"));
         Assert.False(data.sound);
         Assert.Equal(0f, Singleton<AudioManager>.Inst.soundVolume);
+        Assert.Equal("Korean", I2.Loc.LocalizationManager.CurrentLanguage);
         Play.Wait(2.5f);
         Assert.Equal(won, Play.Find<Cube>().spec.resId);
     }
