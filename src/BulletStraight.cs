@@ -49,6 +49,14 @@ public class BulletStraight : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A bullet on the PlayerBullet layer: the enemies it enters die.
+	/// </summary>
+	public static bool IsPlayerBullet (Collider col)
+	{
+		return col.GetComponent<BulletStraight> () != null && col.gameObject.layer == LayerMask.NameToLayer ("PlayerBullet");
+	}
+
 	void OnTriggerEnter (Collider col)
 	{
 		// Layer decides which targets stop the bullet; enemy bullets pass through enemies, player

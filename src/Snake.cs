@@ -26,10 +26,10 @@ public class Snake : MonoBehaviour {
     }
 
     /// <summary>
-    /// Dies when a bullet of the PlayerBullet layer enters it, as Frog does; enemy bullets pass.
+    /// Dies when a player's bullet enters it, as Frog does; enemy bullets pass.
     /// </summary>
     void OnTriggerEnter(Collider col) {
-        if (col.GetComponent<BulletStraight>() != null && col.gameObject.layer == LayerMask.NameToLayer("PlayerBullet")) {
+        if (BulletStraight.IsPlayerBullet(col)) {
             Die();
         }
     }
