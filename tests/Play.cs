@@ -141,7 +141,7 @@ public static class Play
         return path;
     }
 
-    /// <summary>A round that scores score rows, the last onto a nail board; the continue is declined.</summary>
+    /// <summary>A fresh launch's round, lost as LoseRound loses it.</summary>
     public static EndGameUI EndRound(int score = 3, int seed = 1, string prefsFile = null)
     {
         StartRound(seed, prefsFile);
