@@ -44,6 +44,7 @@ public class ShooterFlower : MonoBehaviour {
         particle.transform.position = transform.position;
         particle.Play();
         Destroy(particle.gameObject, particle.duration);
+        map[transform.position.RoundToInt()].tileType = TileType.FLOOR;
         Singleton<MapPoolManager>.Inst.PoolDestroy(gameObject);
     }
 

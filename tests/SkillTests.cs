@@ -45,9 +45,11 @@ public class SkillTests
         Assert.NotNull(GameObject.Find("bullet_fist(Clone)"));
         // The fist kills the shooter flower ahead.
         Play.Call("CubeController", "OnForwardDown");
+        Play.SetTile(0, 38, TileType.SHOOTER_FLOWER);
         ShooterFlower flower = Play.Map.CreateShooterFlower(new IntVec2(0, 38)).GetComponentInChildren<ShooterFlower>();
         Play.Wait(0.7f);
         Assert.True(flower == null || !flower.gameObject.activeInHierarchy);
+        Assert.Equal(TileType.FLOOR, Play.Map[new IntVec2(0, 38)].tileType);
     }
 
     [Fact]
