@@ -421,6 +421,7 @@ public class Cube : MonoBehaviour
 		Destroy(grassParticle.gameObject);
 		Destroy(waterParticle.gameObject);
 		Destroy(hitParticle.gameObject);
+		if (quantumRipple) Destroy(quantumRipple);
 		Destroy(this.gameObject);
 	}
 

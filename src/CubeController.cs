@@ -117,10 +117,10 @@ public class CubeController: Singleton<CubeController> {
         step++;
         if (HasMemberSkill(CubeSkill.FistShooter)) {
             int skillCount = CountMemberSkill(CubeSkill.FistShooter);
-            skillCount = Mathf.Max(1, skillCount);
+            skillCount = Mathf.Clamp(skillCount, 1, 4);
             // More FistShooter members mean fewer steps between shots: one member fires every 4th
-            // step, two every 3rd, three every 2nd. step has already been advanced here, so with
-            // one member the first shot comes on the fourth move.
+            // step, two every 3rd, three every 2nd, four or more every step. step has already been
+            // advanced here, so with one member the first shot comes on the fourth move.
             if (step % (5 - skillCount) == 0) {
                 GameObject straightBullet = Utils.MakeResObj<GameObject>("Floors/bullet_fist");
                 BulletStraight bulletStraight = straightBullet.AddComponent<BulletStraight>();
@@ -274,6 +274,7 @@ public class CubeController: Singleton<CubeController> {
             i += 0.020f;
         }
 
+        timeRollFactor = 1.0f;
         timeWarpActive = false;
     }
 

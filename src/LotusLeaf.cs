@@ -34,7 +34,7 @@ public class LotusLeaf : MonoBehaviour {
       frogTime += Time.deltaTime;
       if (frogTime > frogInterval) {
 				var dir = leader.transform.position - transform.position;
-				dir = dir.x > dir.z ? dir.withX(0) : dir.withZ(0);
+				dir = Mathf.Abs(dir.x) > Mathf.Abs(dir.z) ? dir.withZ(0) : dir.withX(0);
 				dir = dir.withY(0);
 				dir.Normalize();
 				// Falls back to back when the leader is on the pad's tile.

@@ -483,12 +483,15 @@ public class Map : MonoBehaviour
             case TileType.BOOSTER_LOG:
                 o2 = CreateBoosterLog(key);
                 break;
+            case TileType.UNSTABLE_FLOOR:
+            case TileType.UNSTABLE_FLOOR_SHAKING:
+                o2 = CreateFloor (key);
+                break;
             default:
                 break;
         }
 
-        // An unhandled tile type, including the unstable floor types, pauses the editor and
-        // returns null.
+        // An unhandled tile type pauses the editor and returns null.
         if (o2 == null) {
             Debug.LogError ("created tile is null, expected type is " + cell.tileType);
             Debug.Break ();
@@ -782,7 +785,9 @@ public class Map : MonoBehaviour
     {
         if (activeTiles.ContainsKey (p)) {
             this [p].tileType = TileType.FLOAT_LOG;
-            CreateFloatLog (p);
+            Singleton<MapPoolManager>.Inst.PoolDestroy (activeTiles [p].gameObject);
+            activeTiles [p] = CreateFloatLog (p).transform;
+            AnimateFloatLog (activeTiles [p]);
         }
     }
 

@@ -33,13 +33,15 @@ public class HazardTests
     public void UnstableFloorShakesThenGivesWay()
     {
         Play.StartRound();
-        Play.Path(0, 31, 40, (32, TileType.UNSTABLE_FLOOR), (33, TileType.TREE));
-        Play.RunTo(32);
-        Assert.Equal(TileType.UNSTABLE_FLOOR_SHAKING, Play.Map[new IntVec2(0, 32)].tileType);
+        Play.Path(0, 31, 60, (50, TileType.UNSTABLE_FLOOR), (51, TileType.TREE));
+        var logs = Play.Logs();
+        Play.RunTo(50);
+        Assert.DoesNotContain(logs, l => l.Contains("created tile is null"));
+        Assert.Equal(TileType.UNSTABLE_FLOOR_SHAKING, Play.Map[new IntVec2(0, 50)].tileType);
         Assert.False(Play.Leader.IsFalling);
 
         Play.Wait(1.5f);
-        Assert.Equal(TileType.HOLE, Play.Map[new IntVec2(0, 32)].tileType);
+        Assert.Equal(TileType.HOLE, Play.Map[new IntVec2(0, 50)].tileType);
         Assert.True(Play.Leader.IsFalling);
     }
 
@@ -123,14 +125,18 @@ public class HazardTests
     {
         Play.StartRound();
         Play.Path(0, 31, 34, (35, TileType.TREE));
-        Play.SetTile(2, 36, TileType.LOTUS_LEAF);
-        Play.Map.CreateLotusLeaf(new IntVec2(2, 36));
+        Play.SetTile(-5, 36, TileType.LOTUS_LEAF);
+        Play.Map.CreateLotusLeaf(new IntVec2(-5, 36));
         Play.RunTo(34);
+        // The first frog faces the leader along the longer way, to its right.
+        Frog first = null;
+        for (int i = 0; i < 240 && first == null; i++) { EngineLoop.Step(); first = Play.Find<Frog>(); }
+        Assert.Equal(1f, first.transform.forward.x, 2);
         Play.Wait(4f);
 
         Assert.InRange(Play.Session.globalFrogCount, 1, 4);
         // Off the leaf, hopping at the leader (or it got there).
-        Assert.True(Play.Leader == null || Object.FindObjectsOfType<Frog>().Any(f => f.transform.position.RoundToInt() != new IntVec2(2, 36)));
+        Assert.True(Play.Leader == null || Object.FindObjectsOfType<Frog>().Any(f => f.transform.position.RoundToInt() != new IntVec2(-5, 36)));
     }
 
     [Fact]

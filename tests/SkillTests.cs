@@ -50,6 +50,14 @@ public class SkillTests
         Play.Wait(0.7f);
         Assert.True(flower == null || !flower.gameObject.activeInHierarchy);
         Assert.Equal(TileType.FLOOR, Play.Map[new IntVec2(0, 38)].tileType);
+
+        // Five fists in the chain shoot on every step.
+        Play.StartRoundWith("bronman");
+        Play.Path(0, 31, 40);
+        foreach (var (x, y) in new[] { (1, 31), (-1, 31), (1, 32), (-1, 32) }) Play.SpawnCube("bronman", x, y);
+        Play.RunTo(32);
+        Assert.Equal(5, Singleton<CubeController>.Inst.CountMemberSkill(CubeSkill.FistShooter));
+        Assert.NotNull(GameObject.Find("bullet_fist(Clone)"));
     }
 
     [Fact]
@@ -62,6 +70,11 @@ public class SkillTests
         Assert.Equal(1, Play.Leader.hp);
         Play.Wait(4f);
         Assert.Equal(2, Play.Leader.hp);
+        // Its ripple goes with it.
+        Assert.NotNull(GameObject.Find("QuantumRippleParticle(Clone)"));
+        Play.Leader.Hurt(2);
+        Play.Wait(0.1f);
+        Assert.Null(GameObject.Find("QuantumRippleParticle(Clone)"));
     }
 
     [Fact]
