@@ -24,6 +24,7 @@ public class BulletStraight : MonoBehaviour
 		float remainingDuration = duration;
 		if (moveTween != null) {
 			remainingDuration = duration - moveTween.Elapsed (true);
+			duration = remainingDuration;
 			moveTween.Kill ();
 			moveTween = null;
 		}
@@ -42,6 +43,7 @@ public class BulletStraight : MonoBehaviour
 
 		// Clearing the tween first makes the shrink-and-destroy start only once.
 		if (moveTween != null && moveTween.IsComplete ()) {
+			moveTween.Kill ();
 			moveTween = null;
 			transform.DOScale (Vector3.zero, 0.5f).OnComplete (() => {
 				Destroy (gameObject);

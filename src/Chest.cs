@@ -17,7 +17,7 @@ public class Chest : MonoBehaviour
 
 	public void Close ()
 	{
-		transform.FindChild ("top").DOLocalRotate (Quaternion.AngleAxis (90, Vector3.right).eulerAngles, 0.5f);
+		transform.FindChild ("top").DOLocalRotateQuaternion (Quaternion.identity, 0.5f);
 	}
 
 	public void ResetTop ()

@@ -37,7 +37,8 @@ public class EffectRunner : Singleton<EffectRunner>
         effectMat.SetFloat("_StartTime", Time.time);
         shockwaveCenter = center;
 
-        FuncRunner.Inst.Run(duration, () => { RunNoEffect(); }, null);
+        gameObject.StopRunningFuncs();
+        gameObject.RunFunc(duration, () => { RunNoEffect(); });
     }
 
     public void RunNoEffect()
