@@ -65,6 +65,7 @@ public class AnimLib
 	static public GameObject CreateCubicWave(Transform parent, Vector3 position)
 	{
 		var go = GameObject.Instantiate ( Singleton<ResKeeper>.Inst.BarWave );
+		go.transform.SetParent (parent);
 		go.transform.position = position;
 		go.GetComponent<BarWave>().Animate ();
 		return go;

@@ -135,7 +135,7 @@ public class Frog : MonoBehaviour
         if (this.fsm.runningState == null)
             return;
         
-        if (this.fsm.runningState.name() != "DieState" && this.fsm.runningState.name() != "CrushedState")
+        if (this.fsm.runningState.name() != "DieState" && this.fsm.runningState.name() != "CrushedState" && this.fsm.runningState.name() != "FallState")
         {
             // if the current state is not this state, change it. if the current state is this state and run a second time, pass it.
             fsm.ChangeState(this, new DieState());
@@ -411,8 +411,8 @@ public class Frog : MonoBehaviour
     {
         public override FSM<Frog>.State Enter(Frog self)
         {
-			// Both DieState and FallState decrement the global count. Die and Crush refuse to
-			// enter DieState twice.
+			// Both DieState and FallState decrement the global count. Die refuses to enter DieState
+			// twice or after FallState.
 			Singleton<GameManager>.Inst.session.globalFrogCount--;
 
             var deathParticle = GameObject.Instantiate(Singleton<ResKeeper>.Inst.FrogDeathParticle)

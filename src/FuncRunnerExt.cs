@@ -12,8 +12,7 @@ public static class FuncRunnerExt
 
     public static void RunFuncInNextFrame(this GameObject self, Action action)
     {
-        // Keyed by the tag, not the instance ID, so StopRunningFuncs does not cancel this.
-        Singleton<FuncRunner>.Inst.RunInNextFrame(action, self.tag.ToString());
+        Singleton<FuncRunner>.Inst.RunInNextFrame(action, self.GetInstanceID().ToString());
     }
 
     public static void StopRunningFuncs(this GameObject self)

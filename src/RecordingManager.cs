@@ -39,11 +39,14 @@ public class RecordingManager : Singleton<RecordingManager> {
     {
         if (enabled)
         {
-            // When enabled but unsupported, the status stays as it was and only the UI refreshes.
             if (Everyplay.IsRecordingSupported())
             {
                 Debug.Log("Android recording enabled");
                 status = Status.Ready;
+            }
+            else
+            {
+                status = Status.NotReady;
             }
         }
         else
