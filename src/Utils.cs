@@ -8,9 +8,9 @@ public struct IntVec2 {
   public int x;
   public int y;
 
-  public IntVec2(int xx, int yy) {
-    x = xx;
-    y = yy;
+  public IntVec2(int x, int y) {
+    this.x = x;
+    this.y = y;
   }
 
   public int RectDistance(IntVec2 b) {
@@ -65,9 +65,9 @@ public struct IntRect {
   public IntVec2 min;
   public IntVec2 max;
 
-  public IntRect(IntVec2 mi, IntVec2 ma) {
-    min = mi;
-    max = ma;
+  public IntRect(IntVec2 min, IntVec2 max) {
+    this.min = min;
+    this.max = max;
   }
 
   // all points on edge or inside of rect
@@ -82,9 +82,9 @@ public struct IntRect {
 public struct Range<T> {
   public T a;
   public T b;
-  public Range(T val1, T val2) {
-    a = val1;
-    b = val2;
+  public Range(T a, T b) {
+    this.a = a;
+    this.b = b;
   }
 
   private static Range<float> FloatRange(float a, float b) {
@@ -100,9 +100,9 @@ public class KeyProb<T> {
   public T key;
   public float prob;
 
-  public KeyProb(T k, float v) {
-    key = k;
-    prob = v;
+  public KeyProb(T key, float prob) {
+    this.key = key;
+    this.prob = prob;
   }
 
   /// <summary>
@@ -152,8 +152,8 @@ public static class Utils {
 
   public static Vector3 RandomPlanarDir() {
     // Radians here, while the overload below takes degrees.
-    float degree = UnityEngine.Random.Range(0, Mathf.PI * 2);
-    return new Vector3(Mathf.Cos(degree), 0, Mathf.Sin(degree)).normalized;
+    float angle = UnityEngine.Random.Range(0, Mathf.PI * 2);
+    return new Vector3(Mathf.Cos(angle), 0, Mathf.Sin(angle)).normalized;
   }
 
   public static Vector3 RandomPlanarDir(float minAngle, float maxAngle) {
@@ -220,7 +220,7 @@ public static class Utils {
   }
 
   public static Vector2 withY(this Vector2 v, float val) {
-    return new Vector3(v.x, val);
+    return new Vector2(v.x, val);
   }
 
   public static IntVec2 RoundToInt(this Vector3 v) {
