@@ -52,7 +52,7 @@ namespace MapExt
         /// Fills a checker-like lattice on even rows only; odd rows and the skipped columns are
         /// left as they were. Callers run FillGen first so those gaps are floor.
         /// </summary>
-        public static void DotGridGen (Cell[,] stuff, IntVec2 size, 
+        public static void DotGridGen (Cell[,] grid, IntVec2 size, 
                                                         List<KeyProb<TileType>> tileTable) {
             for (int j = 0; j < size.y; j++) {
                 for (int i = 0; i < size.x; i++) {
@@ -62,7 +62,7 @@ namespace MapExt
                     int gridEven = ((j / 2) % 2);
                     if (j % 2 == 0 && (i+gridEven) % 2 == 0) {
                         var key = KeyProb<TileType>.FetchKeyByProb(tileTable, UnityEngine.Random.value);
-                        stuff[i,j] = new Cell(key);
+                        grid[i,j] = new Cell(key);
                     }
                 }
             }
@@ -72,12 +72,12 @@ namespace MapExt
         /// Overwrites every cell with an independent weighted draw. It has no memory of neighbours,
         /// so runs and clusters appear only by chance.
         /// </summary>
-        public static void RandomGen (Cell[,] stuff, IntVec2 size, 
+        public static void RandomGen (Cell[,] grid, IntVec2 size, 
                                                         List<KeyProb<TileType>> tileTable) {
             for (int i = 0; i < size.x; i++) {
                 for (int j = 0; j < size.y; j++) {
                     var key = KeyProb<TileType>.FetchKeyByProb(tileTable, UnityEngine.Random.value);
-                    stuff[i,j] = new Cell(key);
+                    grid[i,j] = new Cell(key);
                 }
             }
         }
@@ -88,7 +88,7 @@ namespace MapExt
         /// moves 2 or 3 columns and 2 to 4 rows. Row 0 is never written, because the first
         /// placement comes after the first step.
         /// </summary>
-        public static void SparseGen (Cell[,] stuff, IntVec2 size, 
+        public static void SparseGen (Cell[,] grid, IntVec2 size, 
                                                         TileType type,
                                                         int xMin = 2, int xMax = 4,
                                                         int yMin = 2, int yMax = 5) {
@@ -105,7 +105,7 @@ namespace MapExt
                 // The last step usually jumps past the final row, and this check drops that
                 // placement.
                 if (col < size.x && j < size.y) {
-                    stuff[col, j] = new Cell(type); 
+                    grid[col, j] = new Cell(type); 
                 }
             } while (j < size.y);
         }
@@ -115,16 +115,16 @@ namespace MapExt
         /// or right direction, with wrap, or moves one row down. The start row is drawn below
         /// size.y - 4, which leaves room for the trail to go down.
         /// </summary>
-        public static void FlowGen (Cell[,] stuff, IntVec2 size, 
+        public static void FlowGen (Cell[,] grid, IntVec2 size, 
                                                         TileType type,
                                                         int length) {
             var col = UnityEngine.Random.Range(0, size.x);
             var row = UnityEngine.Random.Range(0, size.y-4);
             var shootLength = UnityEngine.Random.Range(3, 7);
-            var direSafe = UnityEngine.Random.value < 0.5f ? 1 : -1; 
+            var sideDir = UnityEngine.Random.value < 0.5f ? 1 : -1; 
             for (int i = 0; i < shootLength; i++) {
                 if (UnityEngine.Random.value < 0.5f) {
-                    col = (col + direSafe).PositiveMod(size.x);
+                    col = (col + sideDir).PositiveMod(size.x);
                 } else {
                     row ++;
                 }
@@ -134,7 +134,7 @@ namespace MapExt
                     break;
                 }
                 if (col < size.x && row < size.y) {
-                    stuff[col, row] = new Cell(type); 
+                    grid[col, row] = new Cell(type); 
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace MapExt
         /// Range(1, 2) always returns 1, so the column shifts by exactly one each step. Each placed
         /// cell is a weighted draw from tileTable.
         /// </summary>
-        public static void DenseGen (Cell[,] stuff, IntVec2 size, 
+        public static void DenseGen (Cell[,] grid, IntVec2 size, 
                                                         List<KeyProb<TileType>> tileTable) {
             var col = UnityEngine.Random.Range(0, size.x);
             int j = 0;
@@ -159,7 +159,7 @@ namespace MapExt
                 }
                 if (col < size.x && j < size.y) {
                     var key = KeyProb<TileType>.FetchKeyByProb(tileTable, UnityEngine.Random.value);
-                    stuff[col, j] = new Cell(key);
+                    grid[col, j] = new Cell(key);
                 }
             } while (j < size.y);
         }
@@ -170,7 +170,7 @@ namespace MapExt
         /// jumps to a random queued cell. The random pick gives the blob an irregular shape instead
         /// of a line.
         /// </summary>
-        public static void IslandGen (Cell[,] stuff, IntVec2 size, 
+        public static void IslandGen (Cell[,] grid, IntVec2 size, 
                                                         List<KeyProb<TileType>> tileTable) {
             var randSeed = new IntVec2(UnityEngine.Random.Range(0, size.x), UnityEngine.Random.Range(0, size.y));
             var buffer = new HashSet<IntVec2>();
@@ -181,7 +181,7 @@ namespace MapExt
 
             for (int i = 0; i < iters; i++) {
                 var newTile = KeyProb<TileType>.FetchKeyByProb(tileTable, UnityEngine.Random.value);
-                stuff[visitNext.x, visitNext.y] = new Cell(newTile);
+                grid[visitNext.x, visitNext.y] = new Cell(newTile);
                 visit.Add(visitNext);
                 for (int j = 0; j < 4; j++)
                 {
@@ -207,20 +207,20 @@ namespace MapExt
         /// Guarantees at least one cell of this type in every row, which gives a connected path
         /// from bottom to top across the rows.
         /// </summary>
-        public static void BridgeGen (Cell[,] stuff, IntVec2 size, 
+        public static void BridgeGen (Cell[,] grid, IntVec2 size, 
                                                         TileType type) {
             // 用于产生在每行都会生成, 只是列数有些许差异的瓦片
             var col = UnityEngine.Random.Range(0, size.x);
             var j = 0;
             var prevDirection = 0;
             while (j < size.y) {
-                stuff[col, j] = new Cell(type); 
+                grid[col, j] = new Cell(type); 
                 // In a fresh row there is a 0.5 chance to start moving sideways. Once a direction
                 // is picked, each further sideways step has only a 0.3 chance, and the path keeps
                 // the same direction. Otherwise the path moves up a row and the direction resets.
                 // This keeps each horizontal run short.
-                var ranNum = prevDirection == 0 ? 0.5f : 0.3f;
-                if (UnityEngine.Random.value < ranNum) {
+                var sideChance = prevDirection == 0 ? 0.5f : 0.3f;
+                if (UnityEngine.Random.value < sideChance) {
                     if (prevDirection == 1 || prevDirection == -1) {
                         col = (col + prevDirection).PositiveMod(size.x);
                     } else {
@@ -239,16 +239,16 @@ namespace MapExt
 /*************************************************
                     Decorators
 **************************************************/
-        public static void RandomReplaceOne (Cell[,] stuff, IntVec2 size, 
+        public static void RandomReplaceOne (Cell[,] grid, IntVec2 size, 
                                                         TileType tileType) {
             var triedTimes = size.x * size.y;
             while (triedTimes > 0) {
                 triedTimes--;
                 var randCol = UnityEngine.Random.Range(0, size.x);
                 var randRow = UnityEngine.Random.Range(0, size.y);
-                var cell = stuff[randCol, randRow];
+                var cell = grid[randCol, randRow];
                 if (cell != null && cell.tileType == TileType.FLOOR) {
-                    stuff[randCol, randRow] = new Cell(tileType);
+                    grid[randCol, randRow] = new Cell(tileType);
                     break;
                 }
             }
@@ -259,15 +259,15 @@ namespace MapExt
         /// the upper bound of Range is exclusive. The second rectangle is offset from the first by
         /// exactly 2 on each axis, in a random direction. Positions wrap on both axes.
         /// </summary>
-        public static void JiggerRectGen (Cell[,] stuff, IntVec2 size, 
+        public static void JiggerRectGen (Cell[,] grid, IntVec2 size, 
                                                         List<KeyProb<TileType>> tileTable) {
             var minSize = new IntVec2(3,3); 
             var maxSize = new IntVec2(5,5); 
 
-            var sizFrom = new IntVec2(
+            var sizeFrom = new IntVec2(
                                 UnityEngine.Random.Range(minSize.x, maxSize.x),
                                 UnityEngine.Random.Range(minSize.y, maxSize.y));
-			var sizTo = new IntVec2(
+			var sizeTo = new IntVec2(
                                 UnityEngine.Random.Range(minSize.x, maxSize.x),
                                 UnityEngine.Random.Range(minSize.y, maxSize.y));
  
@@ -277,11 +277,11 @@ namespace MapExt
 
             // The outer index runs along x and the inner along y, matching the IntVec2(j, i)
             // offset.
-            for (int j = 0; j < sizFrom.x; j++) {
-                for (int i = 0; i < sizFrom.y; i++) {
+            for (int j = 0; j < sizeFrom.x; j++) {
+                for (int i = 0; i < sizeFrom.y; i++) {
                     var pos = (fromPos + new IntVec2(j, i)).PositiveMod(size);
                     var key = KeyProb<TileType>.FetchKeyByProb(tileTable, UnityEngine.Random.value);
-                    stuff[pos.x, pos.y] = new Cell(key);
+                    grid[pos.x, pos.y] = new Cell(key);
                 }
             }
 
@@ -289,11 +289,11 @@ namespace MapExt
                 UnityEngine.Random.Range(2, 3) * Utils.RandomSignInt(),
                 UnityEngine.Random.Range(2, 3) * Utils.RandomSignInt()
             );
-            for (int j = 0; j < sizTo.x; j++) {
-                for (int i = 0; i < sizTo.y; i++) {
+            for (int j = 0; j < sizeTo.x; j++) {
+                for (int i = 0; i < sizeTo.y; i++) {
                     var pos = (fromPos + jitter + new IntVec2(j, i)).PositiveMod(size);
                     var key = KeyProb<TileType>.FetchKeyByProb(tileTable, UnityEngine.Random.value);
-                    stuff[pos.x, pos.y] = new Cell(key);
+                    grid[pos.x, pos.y] = new Cell(key);
                 }
             }
         }
@@ -301,12 +301,12 @@ namespace MapExt
         /// Overwrites every cell in the given size starting from (0, 0). A smaller size fills only
         /// the lower rows and columns; see the two-row fill in swampy_eater_flowers.
         /// </summary>
-        public static void FillGen (Cell[,] stuff,
+        public static void FillGen (Cell[,] grid,
                                 IntVec2 size, 
                                 TileType type) {
             for (int j = 0; j < size.y; j++) {
                 for (int i = 0; i < size.x; i++) {
-                    stuff[i,j] = new Cell(type);
+                    grid[i,j] = new Cell(type);
                 }
             }
         }
@@ -314,14 +314,14 @@ namespace MapExt
         /// A chest is placed with chance 0.25, and separately a key with chance 0.125. Both replace
         /// floor only, so the key can never overwrite the chest.
         /// </summary>
-        public static void ChestAndKeySpawn (Cell[,] stuff,
+        public static void ChestAndKeySpawn (Cell[,] grid,
                                 IntVec2 size, 
                                 TileType type) {
             if (UnityEngine.Random.value < 0.25f) {
-                RandomReplaceOne(stuff, size, TileType.CHEST);
+                RandomReplaceOne(grid, size, TileType.CHEST);
             }
             if (UnityEngine.Random.value < 0.125f) {
-                RandomReplaceOne(stuff, size, TileType.KEY);
+                RandomReplaceOne(grid, size, TileType.KEY);
             }
         }
         
@@ -330,27 +330,27 @@ namespace MapExt
 			"padding_forest",  
 			26,
 			FREQ.NONE, FREQ.NONE, FREQ.NONE, 0f, 1f, StageEvent.None,
-			(Cell[,] stuff, IntVec2 size) => {
+			(Cell[,] grid, IntVec2 size) => {
                 // Every stage recipe below builds its weight list with ToAdditive before use,
                 // because FetchKeyByProb is handed that result rather than the raw weights.
-                var MyPaddingStage = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+                var tileTable = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                     new KeyProb<TileType>(TileType.FLOOR,  TileFreq.MANY),
                     new KeyProb<TileType>(TileType.FLOWER, TileFreq.NONE),
                     new KeyProb<TileType>(TileType.HOLE,   TileFreq.NONE),
                     new KeyProb<TileType>(TileType.TREE,   TileFreq.COVER),
                 });
-				RandomGen(stuff, size, MyPaddingStage);
+				RandomGen(grid, size, tileTable);
 			}
 		);
 
 		public static Stage startingStage = new Stage(
 			"starting_area", 10,
 			FREQ.NONE, FREQ.NONE, FREQ.NONE, 0f, 1f, StageEvent.None,
-			(Cell[,] stuff, IntVec2 size) => {
-                var layingGrassStage = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+			(Cell[,] grid, IntVec2 size) => {
+                var tileTable = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                     new KeyProb<TileType>(TileType.FLOOR,  TileFreq.MANY)
                 });
-				RandomGen(stuff, size, layingGrassStage);
+				RandomGen(grid, size, tileTable);
 			}
 		);
 
@@ -358,36 +358,36 @@ namespace MapExt
 			new Stage(
 				"easy_flat", 20,
 				FREQ.FEW, FREQ.NONE, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-                    var arr = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+                    var tileTable = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOOR,  TileFreq.COVER),
                         new KeyProb<TileType>(TileType.TREE,   TileFreq.MANY),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.RARE)});
-					RandomGen(stuff, size, arr);
+					RandomGen(grid, size, tileTable);
 				}
 			),
 			new Stage(
 				"easy_water", 20,
 				FREQ.RARE, FREQ.NONE, FREQ.FEW, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-                    var arr = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+                    var tileTable = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOOR,  TileFreq.COVER),
                         new KeyProb<TileType>(TileType.HOLE,   TileFreq.SOME),
                         new KeyProb<TileType>(TileType.LOTUS_LEAF,   TileFreq.RARE),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.RARE)});
-					RandomGen(stuff, size, arr);
+					RandomGen(grid, size, tileTable);
 				}
 			),
 			new Stage(
 				"easy_barren", 20,
 				FREQ.NONE, FREQ.RARE, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-                    var arr = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+                    var tileTable = KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOOR,  TileFreq.COVER),
                         new KeyProb<TileType>(TileType.NAIL_BOARD,  TileFreq.FEW),
                         new KeyProb<TileType>(TileType.TRUNK,  TileFreq.SOME),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.RARE)});
-					RandomGen(stuff, size, arr);
+					RandomGen(grid, size, tileTable);
 				}
 			),
 			
@@ -400,131 +400,131 @@ namespace MapExt
 			new Stage(
 				"medium_forest_swamp", 25,
 				FREQ.FEW, FREQ.NONE, FREQ.RARE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-					SparseGen(stuff, size, TileType.HOLE);
-					SparseGen(stuff, size, TileType.HOLE);
-					SparseGen(stuff, size, TileType.LOTUS_LEAF);
-					SparseGen(stuff, size, TileType.TREE);
-					SparseGen(stuff, size, TileType.TREE);
-					SparseGen(stuff, size, TileType.FLOWER);
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+				(Cell[,] grid, IntVec2 size) => {
+					SparseGen(grid, size, TileType.HOLE);
+					SparseGen(grid, size, TileType.HOLE);
+					SparseGen(grid, size, TileType.LOTUS_LEAF);
+					SparseGen(grid, size, TileType.TREE);
+					SparseGen(grid, size, TileType.TREE);
+					SparseGen(grid, size, TileType.FLOWER);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
 				}
 			),
 			new Stage(
 				"medium_swamp", 25,
 				FREQ.NONE, FREQ.NONE, FREQ.MANY , 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
+				(Cell[,] grid, IntVec2 size) => {
 					// These arguments equal the defaults: steps of 2 to 3 columns and 2 to 4 rows.
-					SparseGen(stuff, size, TileType.HOLE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.LOTUS_LEAF, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.LOTUS_LEAF, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.NAIL_BOARD, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TRUNK, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.FLOWER, 2, 4, 2, 5);
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+					SparseGen(grid, size, TileType.HOLE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.LOTUS_LEAF, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.LOTUS_LEAF, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.NAIL_BOARD, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TRUNK, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.FLOWER, 2, 4, 2, 5);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_LOG);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_LOG);
                     }
 				}
 			),
 			new Stage(
 				"medium_forest", 25,
 				FREQ.LOTS, FREQ.NONE, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.NAIL_BOARD, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.FLOWER, 2, 4, 2, 5);
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+				(Cell[,] grid, IntVec2 size) => {
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.NAIL_BOARD, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.FLOWER, 2, 4, 2, 5);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_AXE);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_AXE);
                     }
 				}
 			),
 			new Stage(
 				"medium_barren_land", 30,
 				FREQ.NONE, FREQ.MANY, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-					FillGen (stuff, size, TileType.FLOOR);
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TRUNK, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TRUNK, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.NAIL_BOARD, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.NAIL_BOARD, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.FLOWER, 2, 4, 2, 5);
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+				(Cell[,] grid, IntVec2 size) => {
+					FillGen (grid, size, TileType.FLOOR);
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TRUNK, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TRUNK, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.NAIL_BOARD, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.NAIL_BOARD, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.FLOWER, 2, 4, 2, 5);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_AXE);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_AXE);
                     }
 				}
 			),
 			new Stage(
 				"medium_eater_forest", 30,
 				FREQ.MANY, FREQ.NONE, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-					FillGen (stuff, size, TileType.FLOOR);
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.TREE, 2, 4, 2, 5);
-					SparseGen(stuff, size, TileType.SHOOTER_FLOWER, 2, 4, 2, 5);
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+				(Cell[,] grid, IntVec2 size) => {
+					FillGen (grid, size, TileType.FLOOR);
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.TREE, 2, 4, 2, 5);
+					SparseGen(grid, size, TileType.SHOOTER_FLOWER, 2, 4, 2, 5);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_AXE);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_AXE);
                     }
 				}
 			),
 			new Stage(
 				"medium_swamp_mixed", 30,
 				FREQ.FEW, FREQ.NONE, FREQ.FEW, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-					FillGen (stuff, size, TileType.FLOOR);
-					SparseGen(stuff, size, TileType.HOLE);
-					SparseGen(stuff, size, TileType.HOLE);
-					SparseGen(stuff, size, TileType.LOTUS_LEAF);
-					SparseGen(stuff, size, TileType.TRUNK);
-					SparseGen(stuff, size, TileType.SHOOTER_FLOWER);
-					SparseGen(stuff, size, TileType.FLOWER);
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+				(Cell[,] grid, IntVec2 size) => {
+					FillGen (grid, size, TileType.FLOOR);
+					SparseGen(grid, size, TileType.HOLE);
+					SparseGen(grid, size, TileType.HOLE);
+					SparseGen(grid, size, TileType.LOTUS_LEAF);
+					SparseGen(grid, size, TileType.TRUNK);
+					SparseGen(grid, size, TileType.SHOOTER_FLOWER);
+					SparseGen(grid, size, TileType.FLOWER);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_LOG);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_LOG);
                     }
 				}
 			),
 			new Stage(
 				"snake_park", 30,
 				FREQ.NONE, FREQ.MANY, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-					FillGen(stuff, size, TileType.FLOOR);
-					DenseGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+					FillGen(grid, size, TileType.FLOOR);
+					DenseGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.TRUNK, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.TREE, TileFreq.SOME)}));
-					DenseGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+					DenseGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.TRUNK, TileFreq.COVER)}));
-					SparseGen(stuff, size, TileType.FLOWER, 2, 4, 2, 5);
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+					SparseGen(grid, size, TileType.FLOWER, 2, 4, 2, 5);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_AXE);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_AXE);
                     }
 				}
 			),
 			new Stage(
 				"frog_land", 25,
 				FREQ.NONE, FREQ.NONE, FREQ.MANY, 0.0f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
+				(Cell[,] grid, IntVec2 size) => {
 					// Fill with floor first so the gaps in the dot lattice become walkable floor.
-					FillGen(stuff, size, TileType.FLOOR);
-					DotGridGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+					FillGen(grid, size, TileType.FLOOR);
+					DotGridGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.HOLE, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.FLOAT_LOG, TileFreq.TONS),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.SOME),
                         new KeyProb<TileType>(TileType.LOTUS_LEAF, TileFreq.SOME)}));
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_LOG);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_LOG);
                     }
 				}
 			),
@@ -534,164 +534,164 @@ namespace MapExt
 			new Stage(
 				"hard_mix", 40,
 				FREQ.MANY, FREQ.MANY, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-					RandomGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+					RandomGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOOR, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.HOLE, TileFreq.RARE),
                         new KeyProb<TileType>(TileType.NAIL_BOARD, TileFreq.SOME),
                         new KeyProb<TileType>(TileType.TREE, TileFreq.SOME),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.FEW)}));
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_AXE);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_AXE);
                     }
 				}
 			),
 			new Stage(
 				"hard_swamp", 40,
 				FREQ.RARE, FREQ.NONE, FREQ.RARE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-					RandomGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+					RandomGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOOR, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.HOLE, TileFreq.SOME),
                         new KeyProb<TileType>(TileType.TREE, TileFreq.FEW),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.FEW),
                         new KeyProb<TileType>(TileType.SHOOTER_FLOWER, TileFreq.FEW),
                         new KeyProb<TileType>(TileType.LOTUS_LEAF, TileFreq.RARE)}));
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_LOG);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_LOG);
                     }
 				}
 			),
 			new Stage(
 				"hard_bee_forest", 40,
 				FREQ.LOTS, FREQ.RARE, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-					RandomGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+					RandomGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOOR, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.TRUNK, TileFreq.SOME),
                         new KeyProb<TileType>(TileType.TREE, TileFreq.SOME),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.FEW),
                         new KeyProb<TileType>(TileType.SHOOTER_FLOWER, TileFreq.RARE),
                     }));
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_AXE);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_AXE);
                     }
 				}
 			),
 			new Stage(
 				"rainny_swamp", 40,
 				FREQ.RARE, FREQ.NONE, FREQ.LOTS, 0.002f, 1f, StageEvent.FrogRain,
-				(Cell[,] stuff, IntVec2 size) => {
-					RandomGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+					RandomGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOOR, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.HOLE, TileFreq.LOTS),
                         new KeyProb<TileType>(TileType.TREE, TileFreq.FEW),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.SOME),
                         new KeyProb<TileType>(TileType.LOTUS_LEAF, TileFreq.MANY)
                     }));
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_LOG);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_LOG);
                     }
 				}
 			),
 			new Stage(
 				"bunny_king_land", 50,
 				FREQ.RARE, FREQ.NONE, FREQ.NONE, 0.5f, 1f, StageEvent.BunnyGiant,
-				(Cell[,] stuff, IntVec2 size) => {
-					RandomGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+					RandomGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOOR, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.TREE, TileFreq.LOTS),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.SOME)
                     }));
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_AXE);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_AXE);
                     }
 				}
 			),
 			new Stage(
 				"nail_land", 20,
 				FREQ.MANY, FREQ.NONE, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-                    FillGen(stuff, size, TileType.FLOOR);
-					DotGridGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+                    FillGen(grid, size, TileType.FLOOR);
+					DotGridGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.NAIL_BOARD, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.TRUNK, TileFreq.LOTS)
                     }));
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
 				}
 			),
 			new Stage(
 				"trunk_land", 20,
 				FREQ.LOTS, FREQ.FEW, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-                    FillGen(stuff, size, TileType.FLOOR);
-					DotGridGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+                    FillGen(grid, size, TileType.FLOOR);
+					DotGridGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.TRUNK, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.MANY)
                     }));
 					// Three separate blobs of up to 10 cells each are laid over the dot lattice.
 					// Later blobs may overlap earlier ones.
-					IslandGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+					IslandGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.SHOOTER_FLOWER, TileFreq.LOTS)
                     }));
-					IslandGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+					IslandGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.SHOOTER_FLOWER, TileFreq.LOTS)
                     }));
-					IslandGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+					IslandGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.SHOOTER_FLOWER, TileFreq.LOTS)
                     }));
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
 				}
 			),
 			new Stage(
 				"meh_land", 20,
 				FREQ.LOTS, FREQ.FEW, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
-                    FillGen(stuff, size, TileType.FLOOR);
-					IslandGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+				(Cell[,] grid, IntVec2 size) => {
+                    FillGen(grid, size, TileType.FLOOR);
+					IslandGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.SHOOTER_FLOWER, TileFreq.LOTS)
                     }));
-					IslandGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+					IslandGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.SHOOTER_FLOWER, TileFreq.LOTS)
                     }));
-					IslandGen(stuff, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
+					IslandGen(grid, size, KeyProb<TileType>.ToAdditive(new List<KeyProb<TileType>>() {
                         new KeyProb<TileType>(TileType.FLOWER, TileFreq.COVER),
                         new KeyProb<TileType>(TileType.SHOOTER_FLOWER, TileFreq.LOTS)
                     }));
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
 				}
 			),
 			new Stage(
 				"swampy_eater_flowers", 30,
 				FREQ.NONE, FREQ.NONE, FREQ.NONE, 0.5f, 1f, StageEvent.None,
-				(Cell[,] stuff, IntVec2 size) => {
+				(Cell[,] grid, IntVec2 size) => {
                     // The order of these steps matters. Water fills the grid first, then tree
                     // bridges and shooter flowers are added. Floor bridges come next and can cut
                     // through trees and flowers, so every row has walkable cells. Last, the bottom
                     // two rows are forced to floor.
-                    FillGen(stuff, size, TileType.HOLE);
-					BridgeGen(stuff, size, TileType.TREE);
-					BridgeGen(stuff, size, TileType.TREE);
-					SparseGen(stuff, size, TileType.SHOOTER_FLOWER, 2, 4, 2, 5);
-					BridgeGen(stuff, size, TileType.FLOOR); 
-					BridgeGen(stuff, size, TileType.FLOOR);
-					BridgeGen(stuff, size, TileType.FLOOR);
+                    FillGen(grid, size, TileType.HOLE);
+					BridgeGen(grid, size, TileType.TREE);
+					BridgeGen(grid, size, TileType.TREE);
+					SparseGen(grid, size, TileType.SHOOTER_FLOWER, 2, 4, 2, 5);
+					BridgeGen(grid, size, TileType.FLOOR); 
+					BridgeGen(grid, size, TileType.FLOOR);
+					BridgeGen(grid, size, TileType.FLOOR);
 					// The height is 2, so only rows 0 and 1 are refilled. This gives a solid floor
 					// entry edge.
-					FillGen  (stuff, new IntVec2(size.x, 2), TileType.FLOOR);
-                    ChestAndKeySpawn(stuff, size, TileType.CHEST);
+					FillGen  (grid, new IntVec2(size.x, 2), TileType.FLOOR);
+                    ChestAndKeySpawn(grid, size, TileType.CHEST);
                     if (UnityEngine.Random.value < itemProb) {
-                        RandomReplaceOne(stuff, size, TileType.BOOSTER_AXE);
+                        RandomReplaceOne(grid, size, TileType.BOOSTER_AXE);
                     }
 				}
 			)

@@ -70,16 +70,16 @@ namespace MapExt
         public string name;
         public int length;
         public StageEvent randomEvent;
-        public Stage(string name, int len, float bee, float scorpion, float frog, float friend, float speedFactor, StageEvent sevent, Action<Cell[,], IntVec2> genFunc)
+        public Stage(string name, int length, float bee, float scorpion, float frog, float friend, float speedFactor, StageEvent randomEvent, Action<Cell[,], IntVec2> genFunc)
         {
             this.name = name;
-            this.length = len;
+            this.length = length;
             this.beeInterval = bee;
             this.scorpionInterval = scorpion;
             this.friendProb = friend;
             this.frogInterval = frog;
             this.speedFactor = speedFactor;
-            this.randomEvent = sevent;
+            this.randomEvent = randomEvent;
             this.genFunc = genFunc;
         }
 
