@@ -177,7 +177,7 @@ public class Map : MonoBehaviour
     {
         int length = 0;
         int seed = difficultySeed;
-        List<MapExt.Stage> rst = new List<MapExt.Stage> ();
+        List<MapExt.Stage> stages = new List<MapExt.Stage> ();
         bool toInsertTest = false;
         MapExt.Stage prevStage = null;
         MapExt.Stage stage = null;
@@ -227,7 +227,7 @@ public class Map : MonoBehaviour
             if (length + stage.length >= maxSize) {
                 break;
             }
-            rst.Add (stage);
+            stages.Add (stage);
             length += stage.length;
 			seed = NextStageDifficulty (seed);
             generatedStageCount ++;
@@ -240,7 +240,7 @@ public class Map : MonoBehaviour
                 seed = 1;
             }
         }
-        return rst;
+        return stages;
     }
 
     /// <summary>
@@ -342,7 +342,7 @@ public class Map : MonoBehaviour
 	/// Drops 65 frogs, one every 0.3 to 0.5 s, 16 units above the leader. If the leader is lost the
 	/// loop ends early and the weather is still set back to sunny.
 	/// </summary>
-	System.Collections.Generic.IEnumerator<float> RainFrogs()
+	IEnumerator<float> RainFrogs()
     {
 		Singleton<WeatherSystem>.Inst.ChangeWeather (WeatherSystem.Weather.Rainy);
         for (int i = 0; i < 65; i ++) {
@@ -413,9 +413,9 @@ public class Map : MonoBehaviour
                 // Reads through the indexer so rows below zero become holes.
                 var cell = this [key];
 
-                var o2 = CreateTileFromCell (key, cell);
-                LiftTile (key, o2.transform, 0);
-                activeTiles[key] = o2.transform;
+                var tile = CreateTileFromCell (key, cell);
+                LiftTile (key, tile.transform, 0);
+                activeTiles[key] = tile.transform;
             }
         }
     }
@@ -439,65 +439,65 @@ public class Map : MonoBehaviour
 
     public GameObject CreateTileFromCell(IntVec2 key, MapExt.Cell cell)
     {
-        GameObject o2 = null;
+        GameObject tile = null;
         switch (cell.tileType) {
             case TileType.FLOOR:
-                o2 = CreateFloor (key);
+                tile = CreateFloor (key);
                 break;
             case TileType.HOLE:
-                o2 = CreateHole (key);
+                tile = CreateHole (key);
                 break;
             case TileType.FLOWER:
-                o2 = CreateFlower (key);
+                tile = CreateFlower (key);
                 break;
             case TileType.SHOOTER_FLOWER:
-                o2 = CreateShooterFlower (key);
+                tile = CreateShooterFlower (key);
                 break;
             case TileType.NAIL_BOARD:
-                o2 = CreateNailBoard(key, false);
+                tile = CreateNailBoard(key, false);
                 break;
             case TileType.NAIL_BOARD_CRUSHED:
-                o2 = CreateNailBoard(key, true);
+                tile = CreateNailBoard(key, true);
                 break;
             case TileType.TREE:
-            	o2 = CreateTree(key);
+            	tile = CreateTree(key);
                 break;
             case TileType.TRUNK:
-                o2 = CreateTrunk(key);
+                tile = CreateTrunk(key);
                 break;
             case TileType.CHEST:
-                o2 = CreateChest (key);
+                tile = CreateChest (key);
                 break;
             case TileType.KEY:
-                o2 = CreateKey (key);
+                tile = CreateKey (key);
                 break;
             case TileType.FLOAT_LOG:
-                o2 = CreateFloatLog(key);
+                tile = CreateFloatLog(key);
                 break;
             case TileType.LOTUS_LEAF:
-                o2 = CreateLotusLeaf(key);
+                tile = CreateLotusLeaf(key);
                 break;
             case TileType.BOOSTER_AXE:
-                o2 = CreateBoosterAxe(key);
+                tile = CreateBoosterAxe(key);
                 break;
             case TileType.BOOSTER_LOG:
-                o2 = CreateBoosterLog(key);
+                tile = CreateBoosterLog(key);
                 break;
             case TileType.UNSTABLE_FLOOR:
             case TileType.UNSTABLE_FLOOR_SHAKING:
-                o2 = CreateFloor (key);
+                tile = CreateFloor (key);
                 break;
             default:
                 break;
         }
 
         // An unhandled tile type pauses the editor and returns null.
-        if (o2 == null) {
+        if (tile == null) {
             Debug.LogError ("created tile is null, expected type is " + cell.tileType);
             Debug.Break ();
-            return o2;
+            return tile;
         }
-        return o2;
+        return tile;
     }
 
     public void ShowFullMap()
@@ -596,13 +596,13 @@ public class Map : MonoBehaviour
     private float frogTime = 0;
     private void UpdateScorpionSpawn(Cube leader, int leaderPosZ, MapExt.Stage stage)
     {
-        float sinterval = stage.scorpionInterval;
-        if (sinterval > 0) {
+        float interval = stage.scorpionInterval;
+        if (interval > 0) {
             scorpionTime += Time.deltaTime;
-            if (scorpionTime > sinterval) {
+            if (scorpionTime > interval) {
                 // Subtracting the interval keeps leftover time, so spawns keep their rate even
                 // when frames are uneven.
-                scorpionTime -= sinterval;
+                scorpionTime -= interval;
                 int n = 5;
                 // Up to 5 random spots 3 to 13 rows ahead are tried; a spot with an obstacle, a
                 // creature or a hole uses up one try, and the first free spot gets a snake.
@@ -716,7 +716,7 @@ public class Map : MonoBehaviour
             // Two sea planes leapfrog every 1000 rows. Example: at y 2500, depth is 2 and sea2
             // moves to z 3000.
             int depth = leaderPos.y / 1000;
-            if ((depth) % 2 == 0) {
+            if (depth % 2 == 0) {
                 sea2.transform.position = new Vector3 (0, -0.4f, (depth + 1) * 1000);
             } else {
                 sea1.transform.position = new Vector3 (0, -0.4f, (depth + 1) * 1000);
@@ -850,13 +850,13 @@ public class Map : MonoBehaviour
     }
 
 
-    public void PlantTree(IntVec2 index)
+    public void PlantTree(IntVec2 p)
     {
-        this [index].tileType = TileType.TREE;
-        if (activeTiles.ContainsKey (index)) {
-            Singleton<MapPoolManager>.Inst.PoolDestroy (activeTiles [index].gameObject);
-            activeTiles [index] = CreateTree (index).transform;
-            GameObject treeObj = activeTiles[index].GetComponentInChildren<Tree> ().gameObject;
+        this [p].tileType = TileType.TREE;
+        if (activeTiles.ContainsKey (p)) {
+            Singleton<MapPoolManager>.Inst.PoolDestroy (activeTiles [p].gameObject);
+            activeTiles [p] = CreateTree (p).transform;
+            GameObject treeObj = activeTiles[p].GetComponentInChildren<Tree> ().gameObject;
         	Vector3 scale = treeObj.transform.localScale;
         	treeObj.transform.localScale = Vector3.zero;
             treeObj.transform.DOScale(scale, 0.5f).SetEase(Ease.OutBack);
@@ -1094,8 +1094,8 @@ public class Map : MonoBehaviour
         float oldY = o.localPosition.y;
         // Bobs 0.2 up and back over 0.8 s and loops forever until the tween is killed.
         Utils.Make(DOTween.Sequence(),
-                        o.transform.DOLocalMoveY(oldY + 0.2f, 0.4f),
-                        o.transform.DOLocalMoveY(oldY, 0.4f))
+                        o.DOLocalMoveY(oldY + 0.2f, 0.4f),
+                        o.DOLocalMoveY(oldY, 0.4f))
                     .SetLoops(-1);
     }
 
