@@ -14,7 +14,7 @@ public class Cube : MonoBehaviour
 		public Action<Cube> OnMoveBegin;
 		public Action<Cube, Vector3> OnMoveEnd; // from what position moved
 		public Action<Cube> OnHurt;
-		public Action<Cube, IntVec2> OnGiftPuckup; // position
+		public Action<Cube, IntVec2> OnGiftPickup; // position
 		public Action<Cube, Collider> OnAnyTriggerEnter;
 	}
 
@@ -190,16 +190,16 @@ public class Cube : MonoBehaviour
 		// over its leading edge.
 		Vector3 perpDir = Vector3.Cross(moveDir, Vector3.up);
 
-		float refSecondRef = 1;
+		float smoothedModifier = 1;
 
 		while(true) {
 			time += Time.deltaTime;
 			// Moves 40% of the remaining gap toward modifierRollFactor each frame, so a changed
 			// modifier speeds up or slows down the roll smoothly instead of jumping.
-			refSecondRef = Mathf.Lerp(refSecondRef, this.modifierRollFactor, 0.4f);
+			smoothedModifier = Mathf.Lerp(smoothedModifier, this.modifierRollFactor, 0.4f);
 			// Clamped to exactly 1, which is what lets the t == 1 test below end the loop. With
 			// all factors at 1 and FastMover active, one roll takes 0.25 * 0.75 = 0.1875 s.
-			float t = Mathf.Min(time / (duration * this.rollFactor * refSecondRef), 1);
+			float t = Mathf.Min(time / (duration * this.rollFactor * smoothedModifier), 1);
 
 			float angle = Mathf.LerpAngle(0, maxAngle, t);
 			view.rotation = Quaternion.AngleAxis(-angle, perpDir) * refRot;
@@ -327,7 +327,7 @@ public class Cube : MonoBehaviour
 					Vector3 dir = Utils.RandomPlanarDir(Vector3.forward, -90, 90);
 					GameObject obj = Utils.MakeResObj<GameObject>("Floors/castle_arrow");
 					obj.transform.SetParent(map.transform);
-					obj.AddComponent<BulletStraight>().Init((transform.position).withY(0.5f), dir, 8, 4, "PlayerBullet");
+					obj.AddComponent<BulletStraight>().Init(transform.position.withY(0.5f), dir, 8, 4, "PlayerBullet");
 
 					shooterTimer -= 1;
 				}
@@ -590,8 +590,8 @@ public class Cube : MonoBehaviour
 	void OnGiftPickup(IntVec2 p)
 	{
 		if (eventHandler != null) {
-			if (eventHandler.OnGiftPuckup != null) {
-				eventHandler.OnGiftPuckup(this, p);
+			if (eventHandler.OnGiftPickup != null) {
+				eventHandler.OnGiftPickup(this, p);
 			}
 		}
 	}

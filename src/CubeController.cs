@@ -56,7 +56,7 @@ public class CubeController: Singleton<CubeController> {
 
         leaderEventHandler = new Cube.EventHandler();
         leaderEventHandler.OnMoveEnd = OnLeaderMoveEnd;
-        leaderEventHandler.OnGiftPuckup = OnLeaderGiftPickup;
+        leaderEventHandler.OnGiftPickup = OnLeaderGiftPickup;
         leaderEventHandler.OnDeath = OnLeaderDeath;
 
         // leaderEventHandler must exist before this call, which hands it to the cube.
@@ -74,11 +74,11 @@ public class CubeController: Singleton<CubeController> {
         // the start, turned 180 degrees, and is not made a follower here.
         if (leader.skill == CubeSkill.Twins) {
             leader.spec.skill = CubeSkill.None;
-            GameObject gou02 = Utils.MakeResObj<GameObject>("Cubes/gou02");
-            gou02.transform.SetParent(map.transform);
-            gou02.transform.rotation = Quaternion.AngleAxis(180, Vector3.up);
-            gou02.transform.position = Utils.withY(Global.startPos.ToVector3(0), 0.5f) + new Vector3(2, 0);
-            gou02.GetComponent<Cube>().Init(map, new CubeSpec("gou01", "Twins", string.Empty, CubeSkill.None));
+            GameObject twin = Utils.MakeResObj<GameObject>("Cubes/gou02");
+            twin.transform.SetParent(map.transform);
+            twin.transform.rotation = Quaternion.AngleAxis(180, Vector3.up);
+            twin.transform.position = Utils.withY(Global.startPos.ToVector3(0), 0.5f) + new Vector3(2, 0);
+            twin.GetComponent<Cube>().Init(map, new CubeSpec("gou01", "Twins", string.Empty, CubeSkill.None));
         }
     }
 
@@ -90,7 +90,7 @@ public class CubeController: Singleton<CubeController> {
     }
 
     private void OnLeaderMoveEnd(Cube self, Vector3 fromPos) {
-        IntVec2 tileCoords = ((Vector3)leader.transform.position).RoundToInt();
+        IntVec2 tileCoords = leader.transform.position.RoundToInt();
         map.ShowMapAt(tileCoords);
 
         // Footstep sound on every other move, using the count before it is advanced below.
@@ -138,7 +138,7 @@ public class CubeController: Singleton<CubeController> {
         booster.transform.SetParent(map.transform);
         booster.OnBoosterExpired += OnBoosterExpired;
         booster.FollowLeaderAsStatus(self);
-        map.PickBooster(((Vector3)self.transform.position).RoundToInt());
+        map.PickBooster(self.transform.position.RoundToInt());
 
         // MoveLeaderCube reads boosterSkill, so a booster can grant TreeStomper or BridgeBuilder
         // besides the leader's own skill.
@@ -223,7 +223,7 @@ public class CubeController: Singleton<CubeController> {
         // E.g. from (5,10) it tries (4,11), (5,11), (6,11), then (4,12). Falls back to one row
         // ahead if no FLOOR tile is found.
         for (int r = 1; r < 30; r++) {
-            for (int x = -1; x < 1 + 1; x++) {
+            for (int x = -1; x <= 1; x++) {
                 var coords = p + new IntVec2(x, r);
                 if (map[coords].tileType == TileType.FLOOR) {
                     return coords;
@@ -385,7 +385,6 @@ public class CubeController: Singleton<CubeController> {
     }
 
     private void LookForNewFriends() {
-        var leader = this.leader;
         for (int i = 0; i < LookDirs.Length; i++) {
             var newFriend = MapUtils.GetObj<Cube>(leader.transform.position + LookDirs[i] * 1.1f);
             // Listed, falling or dead cubes are skipped, so no cube joins twice.
@@ -414,7 +413,7 @@ public class CubeController: Singleton<CubeController> {
     }
 
     private void DispatchFriendCountChanged() {
-        var data = new System.Collections.Hashtable();
+        var data = new Hashtable();
         data.Add("count", friends.Count);
         Singleton<GameEventManager>.Inst.Dispatch(GE.FriendCountChanged, data);
     }
@@ -554,7 +553,7 @@ public class CubeController: Singleton<CubeController> {
             nextTouchExecuted = true;
 
             //기준(리더)이 되는 큐브의 위치
-            Vector3 leaderPos = (Vector3)leaderCube.transform.position;
+            Vector3 leaderPos = leaderCube.transform.position;
             bool leaderMoved = MoveLeaderCube(leaderCube, holdDir);
             if (leaderMoved) {
                 // 리더 큐브의 이동이 완료되었으면, 팔로워 큐브들(friends)중 끊어진 연쇄를 복원시킨다.
@@ -565,21 +564,21 @@ public class CubeController: Singleton<CubeController> {
                 friends.RemoveAll(x => x == null);
 
                 //리더와 가까운 순서대로 sort
-                friends = CubeController.CubeSorter.Sort(friends, leader);
+                friends = CubeSorter.Sort(friends, leader);
 
-                List<Vector3> queue_ = friends.ConvertAll(x => x.transform.position);
-                queue_.Insert(0, leaderPos);
+                List<Vector3> targets = friends.ConvertAll(x => x.transform.position);
+                targets.Insert(0, leaderPos);
 
                 // 주변셀을 찾아 큐에서 남아있는 첫번째 친구를 순서대로 당겨옴
                 for (int i = 0; i < friends.Count; i++) {
-                    Cube this_ = friends[i];
-                    IntVec2 thisTileCoords = this_.transform.position.RoundToInt();
+                    Cube friend = friends[i];
+                    IntVec2 thisTileCoords = friend.transform.position.RoundToInt();
 
                     // A follower moves only when it sits exactly one tile from its target, and one
                     // that is farther keeps its place this step. E.g. leader moves from (3,5) to
                     // (3,6): friend 0 at (3,4) steps to (3,5), friend 1 at (2,4) steps to (3,4).
-                    if (thisTileCoords.RectDistance(queue_[i].RoundToInt()) == 1) {
-                        MoveFriendCube(this_, queue_[i]);
+                    if (thisTileCoords.RectDistance(targets[i].RoundToInt()) == 1) {
+                        MoveFriendCube(friend, targets[i]);
                     }
                 }
 
