@@ -23,7 +23,7 @@ public class Booster : MonoBehaviour
 	/// Blinking starts past this fraction of duration: with 7 s, after about 4.69 s.
 	/// </summary>
 	private readonly float critRatio = 0.67f;
-	private System.Collections.Generic.IEnumerator<float> blinkingCoro;
+	private IEnumerator<float> blinkingCoro;
 
 	public void Init ()
 	{

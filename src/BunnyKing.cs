@@ -63,8 +63,8 @@ public class BunnyKing : MonoBehaviour
 			jumpDone = false;
 
 			// Integer Range excludes the max, so x offset is -2..1 and z offset is 1..2.
-			var topend = Singleton<CubeController>.Inst.leaderCube.transform.position + new Vector3 (UnityEngine.Random.Range (-2, 2), 0f, UnityEngine.Random.Range (1, 3));
-			var targetPos = topend.withY (0);
+			var landing = Singleton<CubeController>.Inst.leaderCube.transform.position + new Vector3 (UnityEngine.Random.Range (-2, 2), 0f, UnityEngine.Random.Range (1, 3));
+			var targetPos = landing.withY (0);
 
 			var boxCol = self.GetComponent<BoxCollider> ();
 			boxCol.enabled = true;

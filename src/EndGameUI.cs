@@ -98,7 +98,7 @@ public class EndGameUI : StackableView
                 // any partial progress.
                 float fill = Singleton<PlayerData>.Inst.coinCount.val / (float)Singleton<PlayerData>.Inst.freeCubePrice;
                 notEnoughCoins.FindChild("Fill").GetComponentInChildren<Image>().fillAmount = fill;
-                string cubeForCoinsText =  I2.Loc.ScriptLocalization.Get("coins_to_next_cube");
+                string cubeForCoinsText =  ScriptLocalization.Get("coins_to_next_cube");
                 cubeForCoinsBarText.text = cubeForCoinsText;
                 barsShownCount++;
 
@@ -125,7 +125,7 @@ public class EndGameUI : StackableView
                 freeCoinsBar.gameObject.SetActive(true);
                 barsShownCount++;
 
-                freeCoinsBar.GetComponentInChildren<Text>().text = I2.Loc.ScriptLocalization.Get("get_free_coins");
+                freeCoinsBar.GetComponentInChildren<Text>().text = ScriptLocalization.Get("get_free_coins");
             }
 
             // 4. Video for coins

@@ -158,7 +158,7 @@ public class Frog : MonoBehaviour
 
     #endregion
 
-	private DG.Tweening.Tween scaleTween;
+	private Tween scaleTween;
 
     private class EnterState : FSM<Frog>.State
     {

@@ -155,9 +155,7 @@ public class GoogleGameCenter : MonoBehaviour {
 					Social.ShowAchievementsUI();
   } // ShowAchievementsUI
 
-  public void PostToLeaderboard(int postScore) {
-    int score = postScore;
-    
+  public void PostToLeaderboard(int score) {
     // Only a score above the best posted this run is sent. The best starts at 0, so zero or
     // negative scores are never sent.
     if (Authenticated && (score > mHighestPostedScore)) {

@@ -67,10 +67,10 @@ public class Hedgehog : MonoBehaviour {
     public override FSM<Hedgehog>.State Enter(Hedgehog self) {
       timer = 0f;
 
-      var rtile = self.transform.position.RoundToInt();
+      var coords = self.transform.position.RoundToInt();
       // Standing on unstable floor when the alert begins makes that floor fall.
-      if (self.map[rtile].tileType == TileType.UNSTABLE_FLOOR) {
-        self.map.FallUnstableFloor(rtile);
+      if (self.map[coords].tileType == TileType.UNSTABLE_FLOOR) {
+        self.map.FallUnstableFloor(coords);
       }
 			return null;
     }
@@ -80,16 +80,16 @@ public class Hedgehog : MonoBehaviour {
       if(leader == null) return null;
 
       timer += Time.deltaTime;
-      var rtile = self.transform.position.RoundToInt();
+      var coords = self.transform.position.RoundToInt();
       // Hazards are checked every frame, even during the alert wait.
-      if(self.map[rtile].tileType == TileType.NAIL_BOARD || 
-		  			self.map[rtile].tileType == TileType.TREE || 
-          self.map[rtile].tileType == TileType.TRUNK
+      if(self.map[coords].tileType == TileType.NAIL_BOARD || 
+		  			self.map[coords].tileType == TileType.TREE || 
+          self.map[coords].tileType == TileType.TRUNK
 			) {
 				return new DieState();
 			}
 
-      if(self.map.IsHollowAt(rtile)) {
+      if(self.map.IsHollowAt(coords)) {
         return new FallState();
       }
 
@@ -114,28 +114,28 @@ public class Hedgehog : MonoBehaviour {
     Sequence moveSeq;
     public override FSM<Hedgehog>.State Enter(Hedgehog self) {
       moveDone = false;
-      var lt = Singleton<CubeController>.Inst.leaderCube.transform;
+      var leader = Singleton<CubeController>.Inst.leaderCube.transform;
 
-      var dirToLeader = lt.position - self.transform.position;
-      var ldist = 0f;
+      var dirToLeader = leader.position - self.transform.position;
+      var distance = 0f;
       // Moves 3 units along whichever axis dominates, e.g. leader offset (4, 0, -1) gives a step
       // of (3, 0, 0).
       if (Mathf.Abs(dirToLeader.x) > Mathf.Abs(dirToLeader.z)) {
-        ldist = 3f;
+        distance = 3f;
         dirToLeader = new Vector3(Mathf.Sign(dirToLeader.x), 0, 0);
       } else {
-        ldist = 3f;
+        distance = 3f;
         dirToLeader = new Vector3(0, 0, Mathf.Sign(dirToLeader.z));
       }
-      var dest = self.transform.position + dirToLeader * ldist;
-      RaycastHit[] hits = Physics.RaycastAll(self.transform.position.withY(0.5f), dirToLeader, ldist);
+      var dest = self.transform.position + dirToLeader * distance;
+      RaycastHit[] hits = Physics.RaycastAll(self.transform.position.withY(0.5f), dirToLeader, distance);
       foreach (var hit in hits) {
         if (hit.transform.GetComponent<Tree>() != null ||
             hit.transform.GetComponent<Trunk>() != null ||
             hit.transform.GetComponent<Scorpion>() != null) {
           // Stops one unit short of the first tree, trunk or scorpion along the path.
           dest = new Vector3(hit.transform.position.x, 0, hit.transform.position.z) - dirToLeader;
-          ldist = Vector3.Distance(self.transform.position, dest);
+          distance = Vector3.Distance(self.transform.position, dest);
           break;
         }
       }
@@ -143,7 +143,7 @@ public class Hedgehog : MonoBehaviour {
       moveSeq = DOTween.Sequence();
       moveSeq.Append(self.transform.DOLookAt(dest, 0.5f));
       // Runs after a 0.5 s turn; lasts distance / speed, e.g. 3 / 2 = 1.5 s.
-      moveSeq.Append(self.transform.DOMove(dest, ldist / self.speed, false).SetEase(Ease.Linear, 0.1f, 1));
+      moveSeq.Append(self.transform.DOMove(dest, distance / self.speed, false).SetEase(Ease.Linear, 0.1f, 1));
       moveSeq.AppendCallback(() => {
         moveDone = true;
       });

@@ -92,7 +92,7 @@ public class InGameUI : StackableView {
       SetScoreEffect(count+1);
     });
 
-    Singleton<GameEventManager>.Inst.Subscribe(GE.KeyCountChanged, (unused) => {
+    Singleton<GameEventManager>.Inst.Subscribe(GE.KeyCountChanged, (args) => {
       UpdateKeyCount();
     });
 

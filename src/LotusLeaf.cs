@@ -22,11 +22,11 @@ public class LotusLeaf : MonoBehaviour {
     // global cap is 12.
     if (maxSpawn < 0 || Singleton<GameManager>.Inst.session.globalFrogCount >= 12) return;
     if (!active) {
-      var pl = leader.transform.position.RoundToInt();
-      var pplank = transform.position.RoundToInt();
+      var leaderPos = leader.transform.position.RoundToInt();
+      var leafPos = transform.position.RoundToInt();
       // Activates once the leader is within 8 tiles and the pad's rounded y is above the leader's;
       // it stays active after that.
-      if (pplank.RectDistance(pl) <= 8 && (pplank.y-pl.y) > 0) {
+      if (leafPos.RectDistance(leaderPos) <= 8 && (leafPos.y-leaderPos.y) > 0) {
         active = true;
       }
     }

@@ -10,7 +10,7 @@ using DG.Tweening;
 /// </summary>
 public class MapPoolManager : Singleton<MapPoolManager>
 {
-    Dictionary<String, ObjectPool<GameObject>> prefabs = new Dictionary<string, ObjectPool<GameObject>> {
+    Dictionary<string, ObjectPool<GameObject>> prefabs = new Dictionary<string, ObjectPool<GameObject>> {
         {"tree_01", new ObjectPool<GameObject>(()=>{
             return Utils.MakeResObj<GameObject>("Floors/tree_01");
         })},
@@ -85,13 +85,13 @@ public class MapPoolManager : Singleton<MapPoolManager>
             // timed enemy key, 10 for chest and key.
             Prewarm(key, 120);
         }
-        var random_time_terrain_keys = new string[] { "shooter_flower_animated", "bee", "frog", "snake" };
-        foreach (var key in random_time_terrain_keys) {
+        var creatureKeys = new string[] { "shooter_flower_animated", "bee", "frog", "snake" };
+        foreach (var key in creatureKeys) {
             Prewarm(key, 60);
         }
-        var paypalTaskKeys = new String[] { "chest", "key" };
-        for (var i = 0; i < paypalTaskKeys.Length; i++) {
-            Prewarm(paypalTaskKeys[i], 10);
+        var treasureKeys = new string[] { "chest", "key" };
+        for (var i = 0; i < treasureKeys.Length; i++) {
+            Prewarm(treasureKeys[i], 10);
         }
     }
 
@@ -148,8 +148,8 @@ public class MapPoolManager : Singleton<MapPoolManager>
     }
     void _PoolDestroy(GameObject o)
     {
-        PrefabRoot pd = o.GetComponent<PrefabRoot>();
-        if (pd && pd.poolKey != null && prefabs.ContainsKey(pd.poolKey))
+        PrefabRoot root = o.GetComponent<PrefabRoot>();
+        if (root && root.poolKey != null && prefabs.ContainsKey(root.poolKey))
         {
             // Stops running funcs and tweens before storing, so a tween finishing later cannot
             // move or act on an object that is sitting in the pool.
@@ -159,7 +159,7 @@ public class MapPoolManager : Singleton<MapPoolManager>
             // destroyed.
             o.transform.SetParent(transform, false);
             o.SetActive(false);
-            prefabs[pd.poolKey].Recycle(o);
+            prefabs[root.poolKey].Recycle(o);
         }
         else
         {

@@ -136,7 +136,7 @@ public class PlayerData : Singleton<PlayerData> {
         if (highestScore.val < session.score)
             highestScore.val = session.score;
         if (session.isEffectiveGame)
-            Singleton<PlayerData>.Inst.effectiveGameCount.val ++;
-        Singleton<PlayerData>.Inst.gameCount.val ++;
+            effectiveGameCount.val ++;
+        gameCount.val ++;
     }
 }

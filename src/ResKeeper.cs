@@ -39,10 +39,7 @@ public class ResKeeper : Singleton<ResKeeper> {
 
     // Use this for initialization
     void Awake () {
-        ResKeeper res = this;
-        // This local shadows the field. The field is set only at the end, once every clip is
-        // loaded.
-        Dictionary<string, AudioClip> CubeAudioClipTable = new Dictionary<string, AudioClip>();
+        CubeAudioClipTable = new Dictionary<string, AudioClip>();
         // Add throws on a duplicate key, so each id may appear only once. Resources.Load returns
         // null for a missing path, which leaves a null entry.
         CubeAudioClipTable.Add("box", Resources.Load<AudioClip>("Sound/Box Guy"));
@@ -65,6 +62,5 @@ public class ResKeeper : Singleton<ResKeeper> {
         CubeAudioClipTable.Add("bronman", Resources.Load<AudioClip>("Sound/Iron Cube"));
         CubeAudioClipTable.Add("godzilla", Resources.Load<AudioClip>("Sound/Godzilla"));
         CubeAudioClipTable.Add("beaver", Resources.Load<AudioClip>("Sound/Beaver"));
-        res.CubeAudioClipTable = CubeAudioClipTable;
 	}
 }

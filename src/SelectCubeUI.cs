@@ -116,12 +116,12 @@ public class SelectCubeUI : StackableView {
     }
 
     // 更新方块名字
-    var sp = CubeSpec.table.ElementAt(index).Value;
-    cubeTitle.text = I2.Loc.ScriptLocalization.Get(sp.name);
-    cubeDesc.text = I2.Loc.ScriptLocalization.Get(sp.desc);
+    var spec = CubeSpec.table.ElementAt(index).Value;
+    cubeTitle.text = I2.Loc.ScriptLocalization.Get(spec.name);
+    cubeDesc.text = I2.Loc.ScriptLocalization.Get(spec.desc);
 
     // 如果已解锁，显示“开始游戏”
-    if (PlayerData.Inst.HasCube(sp.resId)) {
+    if (PlayerData.Inst.HasCube(spec.resId)) {
       playButton.gameObject.SetActive(true);
       buyButton.gameObject.SetActive(false);
     } else {
@@ -142,7 +142,7 @@ public class SelectCubeUI : StackableView {
     var anchor = o.transform.FindChild("anchor");
     // Stretches the anchor child to 1.1 on Y and back over one second, looping forever. This
     // requires a child named "anchor".
-    var anim = DOTween.Sequence().Make(
+    DOTween.Sequence().Make(
       anchor.DOScaleY(1.1f, 0.5f),
       anchor.DOScaleY(1.0f, 0.5f)
       ).SetLoops(-1).SetEase(Ease.Linear);
@@ -164,13 +164,13 @@ public class SelectCubeUI : StackableView {
   float indexScale(int index) {
     float percent = scroll.horizontalNormalizedPosition;
     float scrollWidth = content.sizeDelta.x - 2 * windowPadding;
-    float percent_index = index * unitPadding / scrollWidth;
+    float indexPercent = index * unitPadding / scrollWidth;
     float percentOfUnit = 1.0f / CubeSpec.table.Count;
 
     // Distance from this cube's normalized slot to the current scroll position, measured in units
     // of 1 / table count. A distance of one unit or more gives scale 1, and zero gives 1.6.
-    float ratio = Mathf.Abs(percent_index - percent) / percentOfUnit;
-    ratio = Mathf.Min(1, (float)ratio);
+    float ratio = Mathf.Abs(indexPercent - percent) / percentOfUnit;
+    ratio = Mathf.Min(1, ratio);
     return 1 + (1 - ratio) * 0.6f;
   }
 
@@ -189,10 +189,10 @@ public class SelectCubeUI : StackableView {
     
   public void PlayWithSelectedCube() {
     var index = SelectionIndex();
-    var cube = CubeSpec.table.ElementAt(index).Value.resId;
-    PlayerData.Inst.activeCubeResId.val = cube;
+    var resId = CubeSpec.table.ElementAt(index).Value.resId;
+    PlayerData.Inst.activeCubeResId.val = resId;
     UIStack.Inst.Pop();
-    GameManager.Inst.ChangeCube(cube);
+    GameManager.Inst.ChangeCube(resId);
   }
 
   public void BuySelectedCube() {
