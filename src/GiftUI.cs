@@ -24,8 +24,8 @@ public class GiftUI : StackableView, IPointerClickHandler
 
         // The cube is picked when the screen is pushed, uniformly from the table by position, and
         // the same cube is shown when the box opens.
-        int ind = Random.Range(0, CubeSpec.table.Count);
-        giftCube = CubeSpec.table.ElementAt(ind).Value;
+        int index = Random.Range(0, CubeSpec.table.Count);
+        giftCube = CubeSpec.table.ElementAt(index).Value;
     }
 
     public override IEnumerator OnStackPushAnimated()

@@ -863,10 +863,10 @@ public class Map : MonoBehaviour
         }
     }
 
-    public void OnStartFallingInTile(GameObject o, IntVec2? pp)
+    public void OnStartFallingInTile(GameObject o, IntVec2? position)
     {
         // Assumes every StartingFalling event carries a position; a missing one throws here.
-        IntVec2 p = pp.Value;
+        IntVec2 p = position.Value;
         if (this [p].tileType == TileType.LOTUS_LEAF) {
             if (activeTiles.ContainsKey (p)) {
                 this [p].tileType = TileType.HOLE;
